@@ -1,0 +1,16 @@
+namespace Zallanix.Models
+{
+	public class GeocodeLocationModel
+	{
+		public string AdminArea { get; set; }
+		public string CountryCode { get; set; }
+		public string CountryName { get; set; }
+		public string FeatureName { get; set; }
+		public string Locality { get; set; }
+		public string PostalCode { get; set; }
+		public string SubAdminArea { get; set; }
+		public string SubLocality { get; set; }
+		public string SubThoroughfare { get; set; }
+		public string Thoroughfare { get; set; }
+	}
+}

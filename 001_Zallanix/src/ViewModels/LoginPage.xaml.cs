@@ -1,0 +1,192 @@
+using System;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Zallanix.Helpers;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using VellaVex;
+using Zallanix.Models;
+using Plugin.FacebookClient;
+
+namespace Zallanix.ViewModels
+{
+    /// <summary>
+    /// View model for the login page. On a successful login it stores the user's identity in App
+    /// and in Preferences, then swaps the main page to the shell.
+    /// </summary>
+    public class LoginViewModel : BaseViewModel
+    {
+        private string userId;
+        private string password;
+
+        public string UserId 
+        { 
+            get
+            { 
+                return userId;
+            }
+            set
+            {
+                if (userId == value)
+                {
+                    return;
+                }
+                userId = value;
+                OnPropertyChanged(nameof(UserId));
+            }
+        }
+        public string Password
+        {
+            get
+            {
+                return password;
+            }
+            set
+            {
+                if (password == value)
+                {
+                    return;
+                }
+                password = value;
+                OnPropertyChanged(nameof(Password));
+            }
+        }
+
+        public Command LoginCommand { get; }
+        public Command ForgotPasswordCommand { get; }
+        public Command RegisterCommand { get; }
+        
+        public LoginViewModel()
+        {
+            // Display messages if user has turned logging on
+            LogMessageHelper.LogMessage(App.UserId,
+            App.UserIdentifier,
+            "LoginViewModel: Constructor",
+            App.SettingModel.IsLogging,
+            App.UserModel.IsLogging );
+
+            LoginCommand = new Command(OnLoginClicked);
+            ForgotPasswordCommand = new Command(OnForgotPasswordClicked);
+            RegisterCommand = new Command(OnRegisterClicked);
+
+            UserId = string.Empty;
+            Password = string.Empty;
+        }
+
+        /// <summary>
+        /// Declared async void because Command takes a plain Action; any exception thrown after an
+        /// await here is not observed by the caller.
+        /// </summary>
+        private async void OnLoginClicked(object obj)
+        {
+            IsBusy = true;
+            LoginModel userModel = await Login();
+
+            // Login returns whatever the response body deserializes to, which can be null. The
+            // placeholder keeps the alert below from dereferencing null.
+            if (userModel == null)
+            {
+                userModel = new LoginModel()
+                {
+                    StatusMessage = "Unknown failure"
+                };
+            }
+            // IsBusy is cleared before any alert, so the busy indicator never stays up behind the
+            // dialog.
+            IsBusy = false;
+            // Only a StatusCode of 200 taken from the response body counts as success. The HTTP
+            // status of the response itself is never checked.
+            if (userModel != null && userModel.StatusCode == 200)
+            {
+                App.IsUserRegistered = true;
+                App.RefreshMap = true;
+                App.UserIdentifier = userModel.Id;
+                App.UserId = userModel.UserId;
+                // These preference keys have to match wherever the stored identity is read back,
+                // or the saved login will not be found.
+                Preferences.Set("useridentifier", userModel.Id);
+                Preferences.Set("userid", userModel.UserId);
+
+                // The new AppShell has to become MainPage before GoToAsync, so that Shell.Current
+                // is that shell when the absolute route is resolved.
+                Application.Current.MainPage = new AppShell();
+                await Shell.Current.GoToAsync($"//HomePage");
+            }
+            else
+            {
+                await Application.Current.MainPage.DisplayAlert("Invalid Login", $"Login failed. {userModel.StatusMessage}", "ok");
+            }
+        }
+
+
+
+        /// <summary>
+        /// Starts at StatusCode -1. It is set to 100 when there is no Local or Internet access or
+        /// when App.SimulateDisconnected is true. Otherwise it is replaced entirely by the server's
+        /// reply.
+        /// </summary>
+        private async Task<LoginModel> Login()
+        {
+            LoginModel userModel = new LoginModel()
+            {
+                IsLoggedIn = false,
+                StatusCode = -1
+            };
+
+            NetworkAccess accessType = Connectivity.NetworkAccess;
+
+            if ((accessType == NetworkAccess.Local ||
+                accessType == NetworkAccess.Internet) &&
+                App.SimulateDisconnected == false)
+            {
+                // The HTTP client is built with the admin credentials. The user's own credentials
+                // travel only in the JSON body.
+                using (HttpClient client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
+                {
+                    userModel = new LoginModel()
+                    {
+                        UserId = this.UserId,
+                        Password = this.Password
+                    };
+
+                    StringContent content = new StringContent(JsonConvert.SerializeObject(userModel), Encoding.UTF8, "application/json");
+                    var result = await client.PostAsync(App.BaseApiUrl + "login", content);
+
+                    string message = await result.Content.ReadAsStringAsync();
+                    userModel = JsonConvert.DeserializeObject<LoginModel>(message);
+                }
+            }
+            else
+            {
+                userModel.StatusCode = 100;
+                userModel.StatusMessage = "No network connection";
+            }
+            return userModel;
+        }
+
+        private async void OnRegisterClicked(object obj)
+        {
+            // Shell.Current is null while the login page is shown outside a shell. Creating an
+            // AppShell first gives GoToAsync a shell to route from.
+            if (Shell.Current == null)
+            {
+                Application.Current.MainPage = new AppShell();
+            }
+            await Shell.Current.GoToAsync("RegisterPage");
+        }
+        private async void OnForgotPasswordClicked(object obj)
+        {
+            if (Shell.Current == null)
+            {
+                Application.Current.MainPage = new AppShell();
+            }
+
+            await Shell.Current.GoToAsync("ResetPasswordPage");
+        }
+    }
+
+    
+}
