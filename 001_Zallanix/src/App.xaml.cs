@@ -76,7 +76,7 @@ namespace Zallanix
         {
             try
             {
-                BaseApiUrl = "https://mobileapi.example/api/";
+                BaseApiUrl = Environment.GetEnvironmentVariable("ZALLANIX_API_URL") ?? "https://mobileapi.example/api/";
                 AdminUserId = "ServiceApiAdmin";
                 AdminPassword = "<ADMIN_PASSWORD>";
 

@@ -4,7 +4,6 @@ using System.Net.Http;
 using MapPin = Zallanix.Models.MapLocation;
 using Zallanix.Helpers;
 using Zallanix.Views;
-using static Zallanix.Helpers.PhotoHelper;
 using System.Runtime.CompilerServices;
 using VellaVex;
 using Xamarin.Essentials;

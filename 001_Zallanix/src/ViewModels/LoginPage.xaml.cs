@@ -105,6 +105,7 @@ namespace Zallanix.ViewModels
                 App.RefreshMap = true;
                 App.UserIdentifier = userModel.Id;
                 App.UserId = userModel.UserId;
+                App.UserModel = DataAccessModel.GetUserModel(App.UserIdentifier);
                 // These preference keys have to match wherever the stored identity is read back,
                 // or the saved login will not be found.
                 Preferences.Set("useridentifier", userModel.Id);

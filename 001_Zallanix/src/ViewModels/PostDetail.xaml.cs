@@ -526,6 +526,7 @@ namespace Zallanix.ViewModels
                     if (userInviteModel.StatusCode == 200)
                     {
                         postDetailViewModel.IsInvited = true;
+                        App.FriendedPhotoId = postDetailViewModel.Id;
                         postDetailViewModel.AddBuddyImage = "addbuddyon.png";
                     }
                 }
@@ -584,6 +585,7 @@ namespace Zallanix.ViewModels
                     if (acknowledgePhotoModel.StatusCode == 200)
                     {
                         postDetailViewModel.IsAcknowledged = true;
+                        App.AcknowledgedPhotoId = postDetailViewModel.Id;
                         postDetailViewModel.AcknowledgeCount++;
                         postDetailViewModel.CheersImage = "cheerson.png";
                     }

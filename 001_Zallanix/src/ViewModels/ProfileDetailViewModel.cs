@@ -145,6 +145,7 @@ namespace Zallanix.ViewModels
 
         #region commands
         public Command ThreshHoldReachedCommand { get; }
+        public Command InviteCommand { get; }
         #endregion commands
 
         private int _startId = 0;
@@ -153,6 +154,7 @@ namespace Zallanix.ViewModels
         {
             ItemsThreshold = 1;
             ThreshHoldReachedCommand = new Command(async () => await ItemsTresholdReached());
+            InviteCommand = new Command(async () => await Shell.Current.GoToAsync("InvitePage"));
             PhotoImages = new ObservableCollection<PhotoImageViewModel>();
         }
 
@@ -165,7 +167,7 @@ namespace Zallanix.ViewModels
 
             try
             {
-                await GetUserPhotos(App.UserIdentifier);
+                await GetUserPhotos(Id);
                 if (PhotoImages.Count == 0)
                 {
                     ItemsThreshold = -1;
@@ -188,6 +190,7 @@ namespace Zallanix.ViewModels
 
             if (userModel.StatusCode == 200)
             {
+                Id = userModel.Id;
                 Handle = userModel.Handle;
                 UserName = userModel.UserName;
                 this.userDescription = userModel.UserDescription;

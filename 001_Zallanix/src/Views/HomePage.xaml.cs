@@ -112,17 +112,13 @@ namespace Zallanix.Views
         }
 
         /// <summary>
-        /// Adds posts newer than App.LastMapId. The cursor is moved before the loop, so a second
-        /// call does not fetch the same posts again.
+        /// Adds posts newer than App.LastMapId. Pages come oldest first, so the cursor follows the
+        /// last post of each page and a second call does not fetch the same posts again.
         /// </summary>
         public async Task UpdateMap()
         {
             var afterMapId = App.LastMapId;
             var mapLocations = await HomeViewModel.UpdateMapPhotos(afterMapId);
-            if (mapLocations.Count > 0)
-            {
-                App.LastMapId = mapLocations[0].MapId;
-            }
 
             int mapLocationCount = 0;
             while (mapLocations.Count > 0 && mapLocationCount < App.MapLocationsLimit)
@@ -155,6 +151,7 @@ namespace Zallanix.Views
 
                 var lastMapLocation = mapLocations.LastOrDefault();
                 afterMapId = (lastMapLocation == null) ? 0 : lastMapLocation.MapId;
+                App.LastMapId = afterMapId;
 
                 mapLocations = await HomeViewModel.UpdateMapPhotos(afterMapId);
             }

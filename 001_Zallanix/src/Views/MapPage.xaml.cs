@@ -2,7 +2,6 @@ using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Zallanix.Helpers;
 using Zallanix.Models;
-using Zallanix.Services;
 using Zallanix.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using Zallanix.ViewModels;
-using VellaVex.SQL;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -18,6 +18,9 @@ namespace Zallanix.Views
 		{
 			InitializeComponent();
 
+            RecentPostsListView.ItemTemplate = new DataTemplate(CreatePostCell);
+            FriendsPostsListView.ItemTemplate = new DataTemplate(CreatePostCell);
+
             _refresh = true;
 		}
        
@@ -186,6 +189,194 @@ namespace Zallanix.Views
                 userInviteModel.StatusCode = 100;
                 userInviteModel.StatusMessage = "No network connection";
             }
+        }
+
+        /// <summary>
+        /// Builds one feed row in code; every binding path resolves against the cell's
+        /// BindingContext, which for a list item is the post itself, not the page view model.
+        /// </summary>
+        private ViewCell CreatePostCell()
+        {
+            var grid = new Grid
+            {
+                Padding = new Thickness(0),
+                RowSpacing = 0
+            };
+            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            // Rows 1–3 take their heights from the post, so a post can collapse the navbar,
+            // description and ratings rows by reporting a zero height while the photo row keeps
+            // the remaining space.
+            grid.RowDefinitions.Add(CreateBoundRow("NavbarHeight"));
+            grid.RowDefinitions.Add(CreateBoundRow("DescriptionHeight"));
+            grid.RowDefinitions.Add(CreateBoundRow("RatingsBarHeight"));
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+            var photoButton = new ImageButton { Aspect = Aspect.AspectFill };
+            Grid.SetRow(photoButton, 0);
+            // The photo's own height comes from the post; the star row only gives it whatever
+            // space the bound rows leave.
+            photoButton.SetBinding(VisualElement.HeightRequestProperty, "ImageHeight");
+            photoButton.SetBinding(ImageButton.SourceProperty, "Photo");
+            photoButton.SetBinding(ImageButton.CommandProperty, "PostDetailCommand");
+            // "." passes the whole post object, so the detail command receives the post rather
+            // than a field of it.
+            photoButton.SetBinding(ImageButton.CommandParameterProperty, ".");
+            grid.Children.Add(photoButton);
+
+            var navbar = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Margin = new Thickness(10, 0, 10, 0)
+            };
+            Grid.SetRow(navbar, 1);
+            navbar.SetBinding(VisualElement.IsVisibleProperty, "DisplayNavbar");
+            navbar.SetBinding(VisualElement.HeightRequestProperty, "NavbarHeight");
+
+            var handleLabel = new Label
+            {
+                HorizontalOptions = LayoutOptions.StartAndExpand,
+                Style = (Style)FindResource("Labelfont"),
+                TextColor = (Color)FindResource("Primary"),
+                FontSize = 17,
+                Margin = new Thickness(0, 10, 0, 0)
+            };
+            handleLabel.SetBinding(Label.TextProperty, "Handle");
+            navbar.Children.Add(handleLabel);
+
+            var actionsGrid = new Grid
+            {
+                HorizontalOptions = LayoutOptions.End,
+                Margin = new Thickness(0, 5, 0, 0)
+            };
+            // Uses the same NavbarHeight path as the outer row, so the buttons stay exactly as
+            // tall as the navbar strip.
+            actionsGrid.RowDefinitions.Add(CreateBoundRow("NavbarHeight"));
+            actionsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            actionsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            actionsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            actionsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+            var acknowledgeCountLabel = new Label
+            {
+                Style = (Style)FindResource("Labelfont"),
+                TextColor = (Color)FindResource("Primary"),
+                FontSize = 17,
+                HorizontalOptions = LayoutOptions.End
+            };
+            Grid.SetRow(acknowledgeCountLabel, 0);
+            Grid.SetColumn(acknowledgeCountLabel, 0);
+            acknowledgeCountLabel.SetBinding(Label.TextProperty, "AcknowledgeCount");
+            actionsGrid.Children.Add(acknowledgeCountLabel);
+
+            var cheersButton = new ImageButton
+            {
+                BorderColor = Color.Transparent,
+                BackgroundColor = Color.Transparent
+            };
+            Grid.SetRow(cheersButton, 0);
+            Grid.SetColumn(cheersButton, 1);
+            cheersButton.SetBinding(ImageButton.SourceProperty, "CheersImage");
+            cheersButton.SetBinding(ImageButton.CommandProperty, "AcknowledgePhotoCommand");
+            cheersButton.SetBinding(VisualElement.IsEnabledProperty, "AddCheersEnabled");
+            cheersButton.SetBinding(ImageButton.CommandParameterProperty, ".");
+            actionsGrid.Children.Add(cheersButton);
+
+            var mapButton = new ImageButton
+            {
+                Source = "locationpinicon",
+                BorderColor = Color.Transparent,
+                BackgroundColor = Color.Transparent
+            };
+            Grid.SetRow(mapButton, 0);
+            Grid.SetColumn(mapButton, 2);
+            mapButton.SetBinding(ImageButton.CommandProperty, "OpenMapCommand");
+            mapButton.SetBinding(ImageButton.CommandParameterProperty, ".");
+            actionsGrid.Children.Add(mapButton);
+
+            var addBuddyButton = new ImageButton { BackgroundColor = Color.Transparent };
+            Grid.SetRow(addBuddyButton, 0);
+            Grid.SetColumn(addBuddyButton, 3);
+            addBuddyButton.SetBinding(ImageButton.SourceProperty, "AddBuddyImage");
+            // Unlike the other buttons this one uses a Clicked handler, so the bound
+            // CommandParameter is only available to the handler through the sender, not passed as
+            // an argument.
+            addBuddyButton.Clicked += OnInviteFriendClicked;
+            addBuddyButton.SetBinding(ImageButton.CommandParameterProperty, ".");
+            addBuddyButton.SetBinding(VisualElement.IsEnabledProperty, "AddBuddyEnabled");
+            addBuddyButton.SetBinding(VisualElement.IsVisibleProperty, "AddBuddyVisible");
+            actionsGrid.Children.Add(addBuddyButton);
+
+            navbar.Children.Add(actionsGrid);
+            grid.Children.Add(navbar);
+
+            var descriptionLabel = new Label
+            {
+                HorizontalOptions = LayoutOptions.StartAndExpand,
+                FontSize = 15,
+                TextColor = (Color)FindResource("Primary"),
+                Margin = new Thickness(10, 10, 10, 0)
+            };
+            Grid.SetRow(descriptionLabel, 2);
+            descriptionLabel.SetBinding(Label.TextProperty, "MoreDescription");
+            // Description and ratings share DisplayNavbar with the navbar, so one flag hides the
+            // whole lower part of a post.
+            descriptionLabel.SetBinding(VisualElement.IsVisibleProperty, "DisplayNavbar");
+            // A tap on the description opens the same detail command as the photo, with the same
+            // post as parameter.
+            var descriptionTap = new TapGestureRecognizer();
+            descriptionTap.SetBinding(TapGestureRecognizer.CommandProperty, "PostDetailCommand");
+            descriptionTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+            descriptionLabel.GestureRecognizers.Add(descriptionTap);
+            grid.Children.Add(descriptionLabel);
+
+            var ratingsBar = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Margin = new Thickness(10, 0, 10, 12)
+            };
+            Grid.SetRow(ratingsBar, 3);
+            ratingsBar.SetBinding(VisualElement.IsVisibleProperty, "DisplayNavbar");
+            // Five stars are always created; the rating shows by hiding stars through the per-star
+            // visibility flags, not by changing the count.
+            ratingsBar.Children.Add(new Image { Source = "raterunnericon" });
+            ratingsBar.Children.Add(CreateStar("Star1Isvisible"));
+            ratingsBar.Children.Add(CreateStar("Star2Isvisible"));
+            ratingsBar.Children.Add(CreateStar("Star3Isvisible"));
+            ratingsBar.Children.Add(CreateStar("Star4Isvisible"));
+            ratingsBar.Children.Add(CreateStar("Star5Isvisible"));
+            grid.Children.Add(ratingsBar);
+
+            return new ViewCell { View = grid };
+        }
+
+        /// <summary>
+        /// Row height is bound rather than fixed so each post controls its own layout; a path that
+        /// does not resolve leaves the row at its default height.
+        /// </summary>
+        private static RowDefinition CreateBoundRow(string path)
+        {
+            var row = new RowDefinition();
+            row.SetBinding(RowDefinition.HeightProperty, path);
+            return row;
+        }
+
+        private static Image CreateStar(string visibilityPath)
+        {
+            var star = new Image { Source = "yellowstar.png" };
+            star.SetBinding(VisualElement.IsVisibleProperty, visibilityPath);
+            return star;
+        }
+
+        /// <summary>
+        /// Page resources take precedence over application resources for the same key.
+        /// </summary>
+        private object FindResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return value;
+            // Throws KeyNotFoundException when the key exists in neither dictionary, and the casts
+            // at the call sites throw if the value is of another type.
+            return Application.Current.Resources[key];
         }
     }
 }
