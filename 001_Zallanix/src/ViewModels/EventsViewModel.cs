@@ -428,6 +428,8 @@ namespace Zallanix.ViewModels
                             EventDescription = ev.EventDescription,
                             EventDate = ev.EventDate,
                             EventLocation = ev.EventLocation,
+                            EventCity = ev.EventCity,
+                            EventState = ev.EventState,
                             RegisterUrl = ev.RegisterUrl,
                             HasUrl = !string.IsNullOrWhiteSpace(ev.RegisterUrl),
                             SubmitText = string.IsNullOrWhiteSpace(ev.SubmitText) ? "Details" : ev.SubmitText,
