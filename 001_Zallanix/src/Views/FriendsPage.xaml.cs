@@ -56,6 +56,7 @@ namespace Zallanix.Views
                         if(result.StatusCode == 200)
                         {
                             viewModel.IsFriend = true;
+                            viewModel.UserFriendId = viewModel.Id;
                             viewModel.IsInvited = false;
                             viewModel.AcceptIsVisible = false;
                             viewModel.ActionImage = "trashcan.png";
