@@ -126,15 +126,16 @@ namespace PhoneHost
         public static void Run(Action action) => main.Invoke(action);
 
         /// <summary>
-        /// Waits until the main thread has nothing queued, no HTTP request is in flight and nothing
-        /// has happened for a short while, or until the timeout.
+        /// Waits until the main thread has nothing queued, no HTTP request or handler is under way
+        /// and nothing has happened for a short while, or until the timeout.
         /// </summary>
         public static bool RunUntilIdle(int timeoutMilliseconds = 30000)
         {
             var watch = Stopwatch.StartNew();
             while (watch.ElapsedMilliseconds < timeoutMilliseconds)
             {
-                if (main.IsIdleFor(100) && Volatile.Read(ref httpInFlight) == 0)
+                // A handler still running is idle only while it waits for the user's answer to an alert.
+                if (main.IsIdleFor(100) && Volatile.Read(ref httpInFlight) == 0 && (main.Operations == 0 || waitingAlerts.Count > 0))
                     return true;
                 Thread.Sleep(10);
             }

@@ -33,6 +33,14 @@ namespace PhoneHost
 
         public bool IsIdleFor(int ms) => queue.Count == 0 && busy == 0 && Environment.TickCount64 - Interlocked.Read(ref lastWork) > ms;
 
+        /// <summary>The app's async void handlers still running (they tell their context when they start and end).</summary>
+        public int Operations => Volatile.Read(ref operations);
+        int operations;
+
+        public override void OperationStarted() => Interlocked.Increment(ref operations);
+
+        public override void OperationCompleted() => Interlocked.Decrement(ref operations);
+
         /// <summary>Runs after each piece of work, as the renderer reacts to what the work changed.</summary>
         public Action AfterWork;
 
