@@ -34,6 +34,9 @@ namespace PhoneHost
         static void Setup()
         {
             Console.SetOut(new Tee(Console.Out));
+            // The app blocks the main thread on .Result while a new HttpClient's first request
+            // starts on the thread pool; a pool left to grow slowly would start it late.
+            ThreadPool.SetMinThreads(32, 32);
             DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
             main = new MainThread { AfterWork = ShowCurrentPage };
             Device.PlatformServices = new PlatformServices(main);
