@@ -60,9 +60,9 @@ namespace Zallanix.Tests
         }
 
         /// <summary>A run photo posted through the server, as the camera page posts it.</summary>
-        public PhotoModel AddPhoto(int userId, string description = "Morning run", short rating = 3, decimal latitude = 37.7m, decimal longitude = -97.3m)
+        public PhotoModel AddPhoto(int userId, string description = "Morning run", short rating = 3, decimal latitude = 37.7m, decimal longitude = -97.3m, string rewardCode = null, bool shirt = false)
         {
-            return Call<PhotoModel>("AddUserPhoto", new PhotoModel { UserId = userId, FileName = "run.jpg", Description = description, Rating = rating, Photo = File.ReadAllBytes(RunPhoto), Latitude = latitude, Longitude = longitude, Active = true });
+            return Call<PhotoModel>("AddUserPhoto", new PhotoModel { UserId = userId, FileName = "run.jpg", Description = description, Rating = rating, Photo = File.ReadAllBytes(RunPhoto), Latitude = latitude, Longitude = longitude, Active = true, RewardCode = rewardCode, HasZallaNixShirt = shirt });
         }
 
         /// <summary>Starts the app on this device and logs in through its login page.</summary>

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using PhoneHost;
 using VellaVex;
@@ -13,7 +12,7 @@ namespace Zallanix.Tests
         static void EarnPoints(AppSession session, int userId, int posts)
         {
             for (int i = 0; i < posts; i++)
-                session.Call<PhotoModel>("AddUserPhoto", new PhotoModel { UserId = userId, FileName = "run.jpg", Description = "Ultra", Rating = 5, Photo = File.ReadAllBytes(AppSession.RunPhoto), Latitude = 37.7m, Longitude = -97.3m, Active = true, RewardCode = StaticValues.UltraMarathon, HasZallaNixShirt = true });
+                session.AddPhoto(userId, "Ultra", 5, rewardCode: StaticValues.UltraMarathon, shirt: true);
         }
 
         static RewardsViewModel OpenRewards()
