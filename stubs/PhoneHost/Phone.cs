@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -21,6 +22,7 @@ namespace PhoneHost
         static readonly List<string> output = new List<string>();
         static readonly Queue<Action<bool>> waitingAlerts = new Queue<Action<bool>>();
         static int httpInFlight;
+        static HttpWatch httpWatch;
 
         /// <summary>Every line printed so far: alerts, screens, and what the device stand-ins print.</summary>
         public static IReadOnlyList<string> Output
@@ -37,8 +39,8 @@ namespace PhoneHost
             // The app blocks the main thread on .Result while a new HttpClient's first request
             // starts on the thread pool; a pool left to grow slowly would start it late.
             ThreadPool.SetMinThreads(32, 32);
-            DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
             main = new MainThread { AfterWork = ShowCurrentPage };
+            httpWatch = new HttpWatch();
             Device.PlatformServices = new PlatformServices(main);
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
@@ -171,26 +173,30 @@ namespace PhoneHost
             public override void Flush() => inner.Flush();
         }
 
-        /// <summary>Counts the HTTP requests in flight, so that idle waits for the server's replies.</summary>
-        class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        /// <summary>
+        /// Counts the HTTP requests in flight, so that idle waits for the server's replies: HttpClient
+        /// writes RequestStart on the caller's thread before it hands the request to the thread pool,
+        /// and RequestStop once the reply's content is read, just before the app's continuation is posted.
+        /// </summary>
+        class HttpWatch : EventListener
         {
-            public void OnNext(DiagnosticListener listener)
+            protected override void OnEventSourceCreated(EventSource source)
             {
-                if (listener.Name == "HttpHandlerDiagnosticListener")
-                    listener.Subscribe(this);
+                if (source.Name == "System.Net.Http")
+                    EnableEvents(source, EventLevel.Informational);
             }
 
-            public void OnNext(KeyValuePair<string, object> e)
+            protected override void OnEventWritten(EventWrittenEventArgs e)
             {
-                if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                if (e.EventName == "RequestStart")
                     Interlocked.Increment(ref httpInFlight);
-                else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                else if (e.EventName == "RequestStop")
+                {
+                    // The main thread stays busy until the continuation posted next has run.
+                    main.Post(() => { });
                     Interlocked.Decrement(ref httpInFlight);
+                }
             }
-
-            public void OnCompleted() { }
-
-            public void OnError(Exception error) { }
         }
     }
 }

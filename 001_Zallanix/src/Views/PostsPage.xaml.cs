@@ -277,8 +277,10 @@ namespace Zallanix.Views
             Grid.SetColumn(cheersButton, 1);
             cheersButton.SetBinding(ImageButton.SourceProperty, "CheersImage");
             cheersButton.SetBinding(ImageButton.CommandProperty, "AcknowledgePhotoCommand");
-            cheersButton.SetBinding(VisualElement.IsEnabledProperty, "AddCheersEnabled");
             cheersButton.SetBinding(ImageButton.CommandParameterProperty, ".");
+            // Bound after the command and its parameter, which would otherwise enable the button
+            // again, so that the own post's cheer stays off.
+            cheersButton.SetBinding(VisualElement.IsEnabledProperty, "AddCheersEnabled");
             actionsGrid.Children.Add(cheersButton);
 
             var mapButton = new ImageButton
