@@ -22,8 +22,8 @@ namespace ZallanixApi
         /// UserModel has no password field, so passwords are kept by user Id; the profile photo is
         /// kept in UserModel.Photo.
         /// </summary>
-        public List<UserModel> Users { get; } = new List<UserModel>();
-        public Dictionary<int, string> Passwords { get; } = new Dictionary<int, string>();
+        public List<UserModel> Users { get; set; } = new List<UserModel>();
+        public Dictionary<int, string> Passwords { get; set; } = new Dictionary<int, string>();
         public List<PhotoModel> Photos { get; } = new List<PhotoModel>();
         public List<RewardModel> Rewards { get; } = new List<RewardModel>();
         public List<RedemptionModel> Redemptions { get; } = new List<RedemptionModel>();

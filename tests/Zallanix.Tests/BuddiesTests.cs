@@ -131,6 +131,24 @@ namespace Zallanix.Tests
                 Phone.Start();
                 Assert.IsType<LoginPage>(Phone.Page);
                 Assert.Empty(session.Store.LogMessages);
+
+                // With the app's logging off, a user's own IsLogging still sends that user's messages.
+                var ann = session.Register("ann@example.com", "Ann");
+                session.Register("bob@example.com", "Bob");
+                session.Store.User(ann).IsLogging = true;
+                session.StartAndLogIn("bob@example.com");
+                Phone.Start();
+                Assert.IsType<HomePage>(Phone.Page);
+                Assert.Empty(session.Store.LogMessages);
+
+                AppSession.Tap("profileicon");
+                AppSession.Tap("Settings");
+                AppSession.Tap("Log Out");
+                session.StartAndLogIn("ann@example.com");
+                Phone.Start();
+                Assert.IsType<HomePage>(Phone.Page);
+                Assert.NotEmpty(session.Store.LogMessages);
+                Assert.All(session.Store.LogMessages, l => Assert.Equal(ann, l.UserId_Id));
             }
         }
 

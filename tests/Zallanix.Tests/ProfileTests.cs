@@ -27,8 +27,11 @@ namespace Zallanix.Tests
                 Assert.Equal(own, Shown(((ProfileViewModel)Phone.Page.BindingContext).PhotoImages));
 
                 AppSession.Type("Handle", "Annie");
+                AppSession.Do("set ZALLANIX_PHOTO " + AppSession.RunPhoto);
+                AppSession.Tap("userfillimage.png");
                 Assert.Contains("[phone] alert: Profile: Profile saved!", AppSession.Tap("Save"));
                 Assert.Equal("Annie", session.Store.User(ann).Handle);
+                Assert.Equal(File.ReadAllBytes(AppSession.RunPhoto), session.Store.User(ann).Photo);
 
                 AppSession.Tap("Settings");
                 Assert.IsType<SettingsPage>(Phone.Page);

@@ -148,6 +148,7 @@ namespace Zallanix.ViewModels
 
         #region commands
         public Command SaveCommand { get; }
+        public Command ProfilePhotoCommand { get; }
         public Command UpdateProfileCommand { get; }
         public Command AddPhotoCommand { get; }
         public Command EventsCommand { get; }
@@ -164,6 +165,7 @@ namespace Zallanix.ViewModels
         {
             ItemsThreshold = 1;
             SaveCommand = new Command(OnSaveClicked);
+            ProfilePhotoCommand = new Command(OnProfilePhotoClicked);
             AddPhotoCommand = new Command(async () => await Shell.Current.GoToAsync("CameraPage"));
             ThreshHoldReachedCommand = new Command(async () => await ItemsTresholdReached());
             UpdateProfileCommand = new Command(async () => await Shell.Current.GoToAsync("UpdateProfilePage"));
