@@ -3,6 +3,7 @@ using Zallanix.Helpers;
 using Zallanix.Models;
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -58,7 +59,7 @@ namespace Zallanix
 
             LogMessageHelper.LogMessage(App.UserId, App.UserIdentifier, string.Format("{0}: IsUserRegistered: {1}",
                 "App", App.IsUserRegistered),
-                SettingModel.IsLogging, UserModel.IsLogging);
+                SettingModel?.IsLogging == true, UserModel?.IsLogging == true);
 
             // IsUserRegistered was set synchronously inside SetApplicationSettings, so this branch
             // sees the restored user.
@@ -146,8 +147,11 @@ namespace Zallanix
             {
                 LogMessageHelper.LogMessage(App.UserId, App.UserIdentifier,
                   String.Format("SetApplicationSettings: Exception: {0}", Exception.Message),
-                    SettingModel.IsLogging, UserModel.IsLogging);
+                    SettingModel?.IsLogging == true, UserModel?.IsLogging == true);
 
+                // Thrown before the first await, this runs inside the constructor before MainPage
+                // is set; yielding lets the constructor finish so the alert has a page.
+                await Task.Yield();
                 await Application.Current.MainPage.DisplayAlert("Error", "Initialization error: " + Exception.Message, "ok");
             }
         }

@@ -1,6 +1,7 @@
 using System.Linq;
 using PhoneHost;
 using Xunit;
+using Zallanix.ViewModels;
 using Zallanix.Views;
 
 namespace Zallanix.Tests
@@ -111,6 +112,31 @@ namespace Zallanix.Tests
                 Assert.Contains("[phone] alert: Invalid Entry: Emails must be entered [ok]", AppSession.Tap("Reset Password"));
                 Assert.Empty(session.Store.Emails);
                 Assert.IsType<ResetPasswordPage>(Phone.Page);
+            }
+        }
+
+        [Fact]
+        public void AccountCallsToAnUnreachableServerAreReported()
+        {
+            using (var session = new AppSession())
+            {
+                Phone.Start();
+                AppSession.Type("Email", "ann@example.com");
+                AppSession.Type("Password", AppSession.Password);
+                Assert.Contains("[phone] alert: Invalid Login: Login failed. ", AppSession.WhileServerFails(() => AppSession.Tap("Login"), true));
+                Assert.False(((LoginViewModel)Phone.Page.BindingContext).IsBusy);
+
+                AppSession.Tap("Forgot Password?");
+                AppSession.Type("Email", "ann@example.com");
+                Assert.Contains("[phone] alert: Error: ", AppSession.WhileServerFails(() => AppSession.Tap("Reset Password"), true));
+                Assert.IsType<ResetPasswordPage>(Phone.Page);
+
+                AppSession.Do("back");
+                AppSession.Tap("New here? Register");
+                var shown = AppSession.WhileServerFails(() => Fill("dee@example.com", "Dee Runner", "Dee", "Runner#42", "Runner#42"), true);
+                Assert.Contains("[phone] alert: Invalid Registration: Registration failed. ", shown);
+                Assert.False(((RegisterViewModel)Phone.Page.BindingContext).IsBusy);
+                Assert.Empty(session.Store.Users);
             }
         }
 

@@ -80,6 +80,27 @@ namespace Zallanix.Tests
 
         public static string Do(string command) => Phone.Execute(command);
 
+        /// <summary>An address on this machine where no server listens.</summary>
+        public const string UnreachableApiUrl = "http://127.0.0.1:1/api/";
+
+        /// <summary>
+        /// Runs the step with the app's calls failing: unreachable, or answered with an error status
+        /// and an empty body (a path the server doesn't serve); returns what the step printed.
+        /// </summary>
+        public static string WhileServerFails(Func<string> step, bool unreachable = false)
+        {
+            var url = App.BaseApiUrl;
+            App.BaseApiUrl = unreachable ? UnreachableApiUrl : url.Replace("/api/", "/missing/");
+            try
+            {
+                return step();
+            }
+            finally
+            {
+                App.BaseApiUrl = url;
+            }
+        }
+
         public void Dispose()
         {
             server.StopAsync().Wait();

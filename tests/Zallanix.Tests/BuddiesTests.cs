@@ -85,6 +85,8 @@ namespace Zallanix.Tests
                 AppSession.Tap("Contacts");
                 Assert.Equal("bob@example.com", Phone.Screen().First(i => i.Placeholder == "Email").Text);
                 Assert.StartsWith("Hi Bob Jones,", Phone.Screen().Single(i => i.Kind == "editor").Text);
+                Assert.Contains("[phone] alert: Invite: There was an issue sending your invite! [ok]", AppSession.WhileServerFails(() => AppSession.Tap("Send"), true));
+                Assert.IsType<InvitePage>(Phone.Page);
                 Assert.Contains("[phone] alert: Invite: Invite has been sent! [ok]", AppSession.Tap("Send"));
                 AppSession.Do("yes");
                 Assert.IsType<FriendsPage>(Phone.Page);

@@ -1,6 +1,7 @@
 using System.Linq;
 using PhoneHost;
 using Xunit;
+using Zallanix.ViewModels;
 
 namespace Zallanix.Tests
 {
@@ -24,6 +25,19 @@ namespace Zallanix.Tests
                 Assert.Contains("[phone] browser opens " + events[0].RegisterUrl, TapInRow(1, "Register"));
                 Assert.Contains("[phone] maps opens River Run 10K: 100 River Rd, Wichita, KS, United States", TapInRow(1, "locationpinicon"));
                 Assert.Contains("[phone] browser opens " + session.Store.Setting.ZallaNixRunningEventsUrl, AppSession.Tap("ZallaNix Events"));
+            }
+        }
+
+        [Fact]
+        public void EventsFromAFailingServerShowAnEmptyList()
+        {
+            using (var session = new AppSession())
+            {
+                session.Register("ann@example.com", "Ann");
+                session.StartAndLogIn("ann@example.com");
+                AppSession.WhileServerFails(() => AppSession.Do("tab Events"));
+                var viewModel = Assert.IsType<EventsViewModel>(Phone.Page.BindingContext);
+                Assert.Empty(viewModel.EventsViewModels);
             }
         }
 

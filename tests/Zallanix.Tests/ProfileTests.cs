@@ -33,8 +33,35 @@ namespace Zallanix.Tests
                 Assert.Equal("Annie", session.Store.User(ann).Handle);
                 Assert.Equal(File.ReadAllBytes(AppSession.RunPhoto), session.Store.User(ann).Photo);
 
+                // Saved again without picking, the profile keeps its photo.
+                AppSession.Do("back");
+                AppSession.Tap("profileicon");
+                AppSession.Tap("Save");
+                Assert.Equal(File.ReadAllBytes(AppSession.RunPhoto), App.UserModel.Photo);
+
                 AppSession.Tap("Settings");
                 Assert.IsType<SettingsPage>(Phone.Page);
+            }
+        }
+
+        [Fact]
+        public void ProfileSavesReportAFailingServer()
+        {
+            using (var session = new AppSession())
+            {
+                session.Register("ann@example.com", "Ann");
+                OpenProfile(session);
+                const string notSaved = "[phone] alert: Profile: Profile was not saved!!! [ok]";
+                Assert.Contains(notSaved, AppSession.WhileServerFails(() => AppSession.Tap("Save")));
+
+                AppSession.Tap("Update Profile");
+                Assert.Contains(notSaved, AppSession.WhileServerFails(() => AppSession.Tap("Save"), true));
+                Assert.Contains(notSaved, AppSession.WhileServerFails(() => AppSession.Tap("Save")));
+                Assert.False(((UpdateProfileViewModel)Phone.Page.BindingContext).IsBusy);
+
+                AppSession.Do("back");
+                AppSession.Tap("Settings");
+                Assert.Contains(notSaved, AppSession.WhileServerFails(() => AppSession.Tap("Save"), true));
             }
         }
 

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using PhoneHost;
 using Xunit;
 using Zallanix.Views;
@@ -23,6 +25,19 @@ namespace Zallanix.Tests
                 Phone.Start();
                 Assert.IsType<HomePage>(Phone.Page);
                 Assert.Equal(session.Store.Advertisements.Count, App.AdvertisementModels.Count);
+            }
+        }
+
+        [Fact]
+        public void UnreachableServerAtStartIsReportedAndOpensLogin()
+        {
+            using (var session = new AppSession())
+            {
+                Environment.SetEnvironmentVariable("ZALLANIX_API_URL", AppSession.UnreachableApiUrl);
+                int seen = Phone.Output.Count;
+                Phone.Start();
+                Assert.Contains(Phone.Output.Skip(seen), l => l.StartsWith("[phone] alert: Error: Initialization error: "));
+                Assert.IsType<LoginPage>(Phone.Page);
             }
         }
     }

@@ -410,8 +410,10 @@ namespace Zallanix.Models
 						redemptionModel.StatusMessage = "No network connection";
 					}
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					redemptionModel.StatusCode = 500;
+					redemptionModel.StatusMessage = ex.Message;
 				}
 			}
 			return redemptionModel;
@@ -472,8 +474,10 @@ namespace Zallanix.Models
 					rewardModel.StatusMessage = "No network connection";
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				rewardModel.StatusCode = 500;
+				rewardModel.StatusMessage = ex.Message;
 			}
 			return rewardModel;
 		}

@@ -626,6 +626,7 @@ namespace Zallanix.ViewModels
             }
             catch (Exception)
             {
+                IsBusy = false;
                 await Application.Current.MainPage.DisplayAlert("Error", "An error has occurred.", "ok");
             }
         }
@@ -725,7 +726,7 @@ namespace Zallanix.ViewModels
                             photoModel = JsonConvert.DeserializeObject<PhotoModel>(result);
 
                             IsBusy = false;
-                            _photoPicked = false;
+                            _photoPicked = photoModel.StatusCode != 200;
 
                             App.UpdateMap = photoModel.StatusCode == 200;
 

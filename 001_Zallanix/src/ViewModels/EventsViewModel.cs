@@ -414,11 +414,12 @@ namespace Zallanix.ViewModels
             {
                 using (var client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
                 {
-                    // A failed request status is not checked; the body is read and parsed whatever
-                    // came back.
-                    var returnString = client.GetAsync($"{App.BaseApiUrl}GetEvents").Result.Content.ReadAsStringAsync().Result;
-                    // A response that parses to null makes the loop below throw.
-                    var events = Newtonsoft.Json.JsonConvert.DeserializeObject<List<EventModel>>(returnString);
+                    // A failed request status or an empty body leaves the list empty, as offline does.
+                    var response = client.GetAsync($"{App.BaseApiUrl}GetEvents").Result;
+                    if (!response.IsSuccessStatusCode)
+                        return;
+                    var returnString = response.Content.ReadAsStringAsync().Result;
+                    var events = Newtonsoft.Json.JsonConvert.DeserializeObject<List<EventModel>>(returnString) ?? new List<EventModel>();
                    
                     foreach (var ev in events)
                         EventsViewModels.Add(new EventsViewModel

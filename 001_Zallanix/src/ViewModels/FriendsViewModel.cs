@@ -202,7 +202,7 @@ namespace Zallanix.ViewModels
         /// Replaces the list through the setter, so bindings are notified before the rows are
         /// added.
         /// </summary>
-        public void GetFriendsPhotos(int UserId)
+        public async Task GetFriendsPhotos(int UserId)
         {
             FriendsViewModels = new ObservableCollection<FriendsViewModel>();
             var net = Connectivity.NetworkAccess;
@@ -211,9 +211,12 @@ namespace Zallanix.ViewModels
                 
                 using (var client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
                 {
-                    // Blocks on .Result; the UserId parameter shadows the property of the same
-                    // name.
-                    var returnString = client.GetAsync($"{App.BaseApiUrl}GetFriendUsers?userId={UserId}").Result.Content.ReadAsStringAsync().Result;
+                    // The UserId parameter shadows the property of the same name. A failed request
+                    // status leaves the list empty.
+                    var response = await client.GetAsync($"{App.BaseApiUrl}GetFriendUsers?userId={UserId}");
+                    if (!response.IsSuccessStatusCode)
+                        return;
+                    var returnString = await response.Content.ReadAsStringAsync();
                     var friends = Newtonsoft.Json.JsonConvert.DeserializeObject<List<UserModel>>(returnString);
 
                     foreach (var friend in friends)

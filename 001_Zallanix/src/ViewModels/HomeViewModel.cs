@@ -86,8 +86,8 @@ namespace Zallanix.ViewModels
                     var photos = Newtonsoft.Json.JsonConvert.DeserializeObject<List<PhotoModel>>(returnString);
                     foreach (var p in photos)
                     {
-                        // Unlike GetMapPhotos, an empty thumbnail array is not skipped here.
-                        if (p.ThumbnailPhoto != null)
+                        // As in GetMapPhotos, photos without a thumbnail are skipped.
+                        if (p.ThumbnailPhoto != null && p.ThumbnailPhoto.Length > 0)
                         {
                             var bitmapDescriptor = BitmapDescriptorFactory.FromStream(new MemoryStream(p.ThumbnailPhoto));
                             mapLocations.Add(new MapLocation(p.Id, p.Address, p.Description, new Position(Convert.ToDouble(p.Latitude.GetValueOrDefault()), Convert.ToDouble(p.Longitude.GetValueOrDefault())), bitmapDescriptor));

@@ -107,33 +107,40 @@ namespace Zallanix.ViewModels
 
             if (string.IsNullOrWhiteSpace(validate))
             {
-                // Network availability is not checked here, so a failed post throws inside this
-                // async void handler.
-                using (var client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
+                // Network availability is not checked here, so a failed post, like an unparsable
+                // reply, is caught below and counts as failure.
+                try
                 {
-                    var jsonContent = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(new InviteModel
+                    using (var client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
                     {
-                        UserId = App.UserIdentifier,
-                        EmailTo = EmailTo,
-                        EmailSubject = EmailSubject,
-                        EmailMessage = EmailMessage,
-                        CreateDate = DateTime.Now,
-                        CreateUser = App.UserId
-                    }), Encoding.UTF8, "application/json");
-                    
-                    var postResponse = await client.PostAsync($"{App.BaseApiUrl}AddInvite", jsonContent);
-                    var returnString = await postResponse.Content.ReadAsStringAsync();
-                    var returned = Newtonsoft.Json.JsonConvert.DeserializeObject<InviteModel>(returnString);
-                    // Success is read from StatusCode in the returned body, not from the HTTP
-                    // status; an unparsable body counts as failure.
-                    if (returned?.StatusCode == 200)
-                    {
-                        await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Invite", "Invite has been sent!", "ok");
-                        // Goes back to the previous page only after a successful send.
-                        await Shell.Current.GoToAsync("..");
+                        var jsonContent = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(new InviteModel
+                        {
+                            UserId = App.UserIdentifier,
+                            EmailTo = EmailTo,
+                            EmailSubject = EmailSubject,
+                            EmailMessage = EmailMessage,
+                            CreateDate = DateTime.Now,
+                            CreateUser = App.UserId
+                        }), Encoding.UTF8, "application/json");
+                        
+                        var postResponse = await client.PostAsync($"{App.BaseApiUrl}AddInvite", jsonContent);
+                        var returnString = await postResponse.Content.ReadAsStringAsync();
+                        var returned = Newtonsoft.Json.JsonConvert.DeserializeObject<InviteModel>(returnString);
+                        // Success is read from StatusCode in the returned body, not from the HTTP
+                        // status.
+                        if (returned?.StatusCode == 200)
+                        {
+                            await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Invite", "Invite has been sent!", "ok");
+                            // Goes back to the previous page only after a successful send.
+                            await Shell.Current.GoToAsync("..");
+                        }
+                        else
+                            await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Invite", "There was an issue sending your invite!", "ok");
                     }
-                    else
-                        await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Invite", "There was an issue sending your invite!", "ok");
+                }
+                catch (Exception)
+                {
+                    await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Invite", "There was an issue sending your invite!", "ok");
                 }
             }
             else

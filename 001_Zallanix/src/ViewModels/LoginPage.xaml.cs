@@ -65,8 +65,8 @@ namespace Zallanix.ViewModels
             LogMessageHelper.LogMessage(App.UserId,
             App.UserIdentifier,
             "LoginViewModel: Constructor",
-            App.SettingModel.IsLogging,
-            App.UserModel.IsLogging );
+            App.SettingModel?.IsLogging == true,
+            App.UserModel?.IsLogging == true );
 
             LoginCommand = new Command(OnLoginClicked);
             ForgotPasswordCommand = new Command(OnForgotPasswordClicked);
@@ -127,7 +127,7 @@ namespace Zallanix.ViewModels
         /// <summary>
         /// Starts at StatusCode -1. It is set to 100 when there is no Local or Internet access or
         /// when App.SimulateDisconnected is true. Otherwise it is replaced entirely by the server's
-        /// reply.
+        /// reply, or, when the request or its reply fails, by a -1 status carrying the error.
         /// </summary>
         private async Task<LoginModel> Login()
         {
@@ -154,10 +154,17 @@ namespace Zallanix.ViewModels
                     };
 
                     StringContent content = new StringContent(JsonConvert.SerializeObject(userModel), Encoding.UTF8, "application/json");
-                    var result = await client.PostAsync(App.BaseApiUrl + "login", content);
+                    try
+                    {
+                        var result = await client.PostAsync(App.BaseApiUrl + "login", content);
 
-                    string message = await result.Content.ReadAsStringAsync();
-                    userModel = JsonConvert.DeserializeObject<LoginModel>(message);
+                        string message = await result.Content.ReadAsStringAsync();
+                        userModel = JsonConvert.DeserializeObject<LoginModel>(message);
+                    }
+                    catch (Exception ex)
+                    {
+                        userModel = new LoginModel { StatusCode = -1, StatusMessage = ex.Message };
+                    }
                 }
             }
             else

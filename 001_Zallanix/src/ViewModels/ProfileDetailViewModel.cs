@@ -167,8 +167,9 @@ namespace Zallanix.ViewModels
 
             try
             {
+                int count = PhotoImages.Count;
                 await GetUserPhotos(Id);
-                if (PhotoImages.Count == 0)
+                if (PhotoImages.Count == count)
                 {
                     ItemsThreshold = -1;
                     return;
@@ -193,7 +194,7 @@ namespace Zallanix.ViewModels
                 Id = userModel.Id;
                 Handle = userModel.Handle;
                 UserName = userModel.UserName;
-                this.userDescription = userModel.UserDescription;
+                UserDescription = userModel.UserDescription;
                 if (userModel.Photo == null || userModel.Photo.Length == 0)
                 {
                     ProfilePhoto = ImageSource.FromFile("userfillimage.png");
@@ -205,22 +206,22 @@ namespace Zallanix.ViewModels
             }
         }
 
-        public void GetProfilePhoto(int Id)
+        public async Task GetProfilePhoto(int Id)
         {
             var networkAccess = Connectivity.NetworkAccess;
             if ((networkAccess == NetworkAccess.Internet || networkAccess == NetworkAccess.Local) && App.SimulateDisconnected == false)
             {
                 using (var client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
                 {
-                    var response = client.GetAsync(String.Format("{0}GetProfilePhoto?userId={1}", App.BaseApiUrl, Id));
-                    var resultsString = response.Result.Content.ReadAsStringAsync().Result;
+                    var response = await client.GetAsync(String.Format("{0}GetProfilePhoto?userId={1}", App.BaseApiUrl, Id));
+                    var resultsString = await response.Content.ReadAsStringAsync();
                     var photoModel = JsonConvert.DeserializeObject<PhotoModel>(resultsString);
 
-                    if (photoModel.StatusCode == 200 && photoModel.Photo != null)
+                    if (photoModel.StatusCode == 200)
                     {
                         if (photoModel.Photo == null || photoModel.Photo.Length == 0)
                         {
-                            ProfilePhoto = ImageSource.FromResource("userfillimage.png");
+                            ProfilePhoto = ImageSource.FromFile("userfillimage.png");
                         }
                         else
                         {

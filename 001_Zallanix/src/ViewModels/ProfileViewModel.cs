@@ -187,8 +187,9 @@ namespace Zallanix.ViewModels
 
             try
             {
+                int count = PhotoImages.Count;
                 await GetUserPhotos(App.UserIdentifier);
-                if (PhotoImages.Count == 0)
+                if (PhotoImages.Count == count)
                 {
                     ItemsThreshold = -1;
                     return;
@@ -247,23 +248,31 @@ namespace Zallanix.ViewModels
                     UserDescription = this.UserDescription
                 };
 
-                using (HttpClient client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
+                try
                 {
-                    var content = new StringContent(JsonConvert.SerializeObject(userModel), Encoding.UTF8, "application/json");
-                    var response = await client.PostAsync(App.BaseApiUrl + "UpdateUserProfile", content);
-                    userModel = JsonConvert.DeserializeObject<UserModel>(await response.Content.ReadAsStringAsync());
+                    using (HttpClient client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
+                    {
+                        var content = new StringContent(JsonConvert.SerializeObject(userModel), Encoding.UTF8, "application/json");
+                        var response = await client.PostAsync(App.BaseApiUrl + "UpdateUserProfile", content);
+                        userModel = JsonConvert.DeserializeObject<UserModel>(await response.Content.ReadAsStringAsync());
 
-                    if (userModel.StatusCode == 200)
-                    {
-                        userModel.Photo = ProfilePhotoBytes;
-                        App.UserModel = userModel;
-                        await SavePhoto();
-                        await Application.Current.MainPage.DisplayAlert("Profile", "Profile saved!", "ok");
+                        if (userModel?.StatusCode == 200)
+                        {
+                            // Without a newly picked photo the cached one is kept.
+                            userModel.Photo = ProfilePhotoBytes ?? App.UserModel.Photo;
+                            App.UserModel = userModel;
+                            await SavePhoto();
+                            await Application.Current.MainPage.DisplayAlert("Profile", ProfilePhotoBytes == null || StatusCode == 200 ? "Profile saved!" : "Profile photo was not saved!!!", "ok");
+                        }
+                        else
+                        {
+                            await Application.Current.MainPage.DisplayAlert("Profile", "Profile was not saved!!!", "ok");
+                        }
                     }
-                    else
-                    {
-                        await Application.Current.MainPage.DisplayAlert("Profile", "Profile was not saved!!!", "ok");
-                    }
+                }
+                catch (Exception)
+                {
+                    await Application.Current.MainPage.DisplayAlert("Profile", "Profile was not saved!!!", "ok");
                 }
             }
             else
@@ -320,7 +329,7 @@ namespace Zallanix.ViewModels
 
             Handle = userModel.Handle;
             UserName = userModel.UserName;
-            this.userDescription = userModel.UserDescription;
+            UserDescription = userModel.UserDescription;
             if (userModel.Photo == null || userModel.Photo.Length == 0)
             {
                 ProfilePhoto = ImageSource.FromFile("userfillimage.png");
@@ -331,22 +340,22 @@ namespace Zallanix.ViewModels
             }
         }
 
-        public void GetProfilePhoto(int Id)
+        public async Task GetProfilePhoto(int Id)
         {
             var networkAccess = Connectivity.NetworkAccess;
             if ((networkAccess == NetworkAccess.Internet || networkAccess == NetworkAccess.Local) && App.SimulateDisconnected == false)
             {
                 using (var client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
                 {
-                    var response = client.GetAsync(String.Format("{0}GetProfilePhoto?userId={1}", App.BaseApiUrl, Id));
-                    var resultsString = response.Result.Content.ReadAsStringAsync().Result;
+                    var response = await client.GetAsync(String.Format("{0}GetProfilePhoto?userId={1}", App.BaseApiUrl, Id));
+                    var resultsString = await response.Content.ReadAsStringAsync();
                     var photoModel = JsonConvert.DeserializeObject<PhotoModel>(resultsString);
 
-                    if (photoModel.StatusCode == 200 && photoModel.Photo != null)
+                    if (photoModel.StatusCode == 200)
                     {
                         if (photoModel.Photo == null || photoModel.Photo.Length == 0)
                         {
-                            ProfilePhoto = ImageSource.FromResource("userfillimage.png");
+                            ProfilePhoto = ImageSource.FromFile("userfillimage.png");
                         }
                         else
                         {

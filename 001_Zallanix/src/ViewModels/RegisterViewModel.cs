@@ -195,6 +195,7 @@ namespace Zallanix.ViewModels
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 await Application.Current.MainPage.DisplayAlert("Invalid Registration", "Registration failed. " + ex.Message, "ok");
             }
         }

@@ -61,25 +61,33 @@ namespace Zallanix.ViewModels
                 {
                     // The request uses the admin credentials from App, not the member's, since the
                     // member cannot sign in yet.
-                    using (var client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
+                    try
                     {
-                        var loginModel = new LoginModel
+                        using (var client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
                         {
-                            UserId = userId
-                        }; 
-                         
-                        var json = JsonConvert.SerializeObject(loginModel);
-                        var stringContent = new StringContent(json, Encoding.UTF8, "application/json");
+                            var loginModel = new LoginModel
+                            {
+                                UserId = userId
+                            }; 
+                             
+                            var json = JsonConvert.SerializeObject(loginModel);
+                            var stringContent = new StringContent(json, Encoding.UTF8, "application/json");
 
-                        var response = await client.PostAsync(App.BaseApiUrl + "SendResetEmail", stringContent);
-                        var responseString = await response.Content.ReadAsStringAsync();
-                        // The reply is parsed but its content and the HTTP status are not checked;
-                        // the success alert below is shown whenever the post completes.
-                        var resultModel = JsonConvert.DeserializeObject<LoginModel>(responseString);
+                            var response = await client.PostAsync(App.BaseApiUrl + "SendResetEmail", stringContent);
+                            var responseString = await response.Content.ReadAsStringAsync();
+                            // The reply is parsed but its content and the HTTP status are not checked;
+                            // the success alert below is shown whenever the post completes and its
+                            // reply parses.
+                            var resultModel = JsonConvert.DeserializeObject<LoginModel>(responseString);
 
-                        await App.Current.MainPage.DisplayAlert("Email Sent", "An email has been sent. Go to the link in the email to reset your password.", "ok");
-                        // ".." goes back one level in the Shell navigation stack.
-                        await Shell.Current.GoToAsync("..");
+                            await App.Current.MainPage.DisplayAlert("Email Sent", "An email has been sent. Go to the link in the email to reset your password.", "ok");
+                            // ".." goes back one level in the Shell navigation stack.
+                            await Shell.Current.GoToAsync("..");
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        await App.Current.MainPage.DisplayAlert("Error", ex.Message, "ok");
                     }
                 }
                 else

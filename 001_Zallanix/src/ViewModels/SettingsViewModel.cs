@@ -162,22 +162,29 @@ namespace Zallanix.ViewModels
                     LastUpdateDate = DateTime.Now,
                     LastUpdateUser = App.UserId
                 };
-                using (var client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
+                try
                 {
-                    var content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(userModel), Encoding.UTF8, "application/json");
-                    var response = await client.PostAsync(App.BaseApiUrl + "UpdateUserSettings", content);
-                    var responseContent = await response.Content.ReadAsStringAsync();
-                    userModel = Newtonsoft.Json.JsonConvert.DeserializeObject<UserModel>(responseContent);
+                    using (var client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
+                    {
+                        var content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(userModel), Encoding.UTF8, "application/json");
+                        var response = await client.PostAsync(App.BaseApiUrl + "UpdateUserSettings", content);
+                        var responseContent = await response.Content.ReadAsStringAsync();
+                        userModel = Newtonsoft.Json.JsonConvert.DeserializeObject<UserModel>(responseContent);
 
-                    if (userModel.StatusCode == 200)
-                    {
-                        App.UserModel = userModel;
-                        await Application.Current.MainPage.DisplayAlert("Profile", "Profile saved!", "ok");
+                        if (userModel?.StatusCode == 200)
+                        {
+                            App.UserModel = userModel;
+                            await Application.Current.MainPage.DisplayAlert("Profile", "Profile saved!", "ok");
+                        }
+                        else
+                        {
+                            await Application.Current.MainPage.DisplayAlert("Profile", "Profile was not saved!!!", "ok");
+                        }
                     }
-                    else
-                    {
-                        await Application.Current.MainPage.DisplayAlert("Profile", "Profile was not saved!!!", "ok");
-                    }
+                }
+                catch (Exception)
+                {
+                    await Application.Current.MainPage.DisplayAlert("Profile", "Profile was not saved!!!", "ok");
                 }
             }
             else

@@ -342,25 +342,32 @@ namespace Zallanix.ViewModels
                     Longitude = Longitude
                 };
 
-                using (HttpClient client = Helpers.HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
+                try
                 {
-                    StringContent content = new StringContent(JsonConvert.SerializeObject(userModel), Encoding.UTF8, "application/json");
-                    HttpResponseMessage response = await client.PostAsync(App.BaseApiUrl + "UpdateUserProfile", content);
-                    var resultContent = await response.Content.ReadAsStringAsync();
-                    userModel = JsonConvert.DeserializeObject<UserModel>(resultContent);
-
-                    if (userModel.StatusCode == 200)
+                    using (HttpClient client = Helpers.HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
                     {
-                        // App user statics update
-                        App.UserModel = userModel;
+                        StringContent content = new StringContent(JsonConvert.SerializeObject(userModel), Encoding.UTF8, "application/json");
+                        HttpResponseMessage response = await client.PostAsync(App.BaseApiUrl + "UpdateUserProfile", content);
+                        var resultContent = await response.Content.ReadAsStringAsync();
+                        userModel = JsonConvert.DeserializeObject<UserModel>(resultContent);
 
-                        if (_PhotoUpdated)
-                            await SavePhoto();
+                        if (userModel?.StatusCode == 200)
+                        {
+                            // App user statics update
+                            App.UserModel = userModel;
 
-                        await Application.Current.MainPage.DisplayAlert("Profile", "Profile saved!", "ok");
+                            if (_PhotoUpdated)
+                                await SavePhoto();
+
+                            await Application.Current.MainPage.DisplayAlert("Profile", !_PhotoUpdated || StatusCode == 200 ? "Profile saved!" : "Profile photo was not saved!!!", "ok");
+                        }
+                        else
+                            await Application.Current.MainPage.DisplayAlert("Profile", "Profile was not saved!!!", "ok");
                     }
-                    else
-                        await Application.Current.MainPage.DisplayAlert("Profile", "Profile was not saved!!!", "ok");
+                }
+                catch (Exception)
+                {
+                    await Application.Current.MainPage.DisplayAlert("Profile", "Profile was not saved!!!", "ok");
                 }
             }
             else

@@ -19,7 +19,7 @@ namespace Zallanix.Views
             // _friendsViewModel, which is only set there.
             BindingContext = new FriendsViewModel();
         }
-        protected override void OnAppearing()
+        protected async override void OnAppearing()
         {
             base.OnAppearing();
             try
@@ -27,7 +27,7 @@ namespace Zallanix.Views
                 // A fresh view model is built on every appearance, so the list is refetched each
                 // time the page returns to the foreground and earlier row state is discarded.
                 _friendsViewModel = new FriendsViewModel();
-                _friendsViewModel.GetFriendsPhotos(App.UserIdentifier);
+                await _friendsViewModel.GetFriendsPhotos(App.UserIdentifier);
                 BindingContext = _friendsViewModel;
             }
             catch(Exception e)

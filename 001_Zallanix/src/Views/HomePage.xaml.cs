@@ -132,7 +132,7 @@ namespace Zallanix.Views
                     var pin = new Pin
                     {
                         Position = new Position(scatteredLocation.Item1, scatteredLocation.Item2),
-                        Label = location.Description,
+                        Label = (location.Description == null) ? "Running Well" : location.Description,
                         Icon = location.MapIcon,
                         Tag = location.MapId
                     };
