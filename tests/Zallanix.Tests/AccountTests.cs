@@ -42,13 +42,13 @@ namespace Zallanix.Tests
                 Assert.Contains("[phone] browser opens " + session.Store.Setting.TermsOfServiceUrl, AppSession.Tap("Terms of Service"));
                 Assert.Contains("[phone] browser opens " + session.Store.Setting.PrivacyPolicyUrl, AppSession.Tap("Privacy Policy"));
 
-                var shown = Fill("cal@example.com", "Cal Runner", "Cal", "Runner#42", "Runner#42");
+                var shown = Fill("cal@runners.club", "Cal Runner", "Cal", "Runner#42", "Runner#42");
                 Assert.Contains("[phone] alert: Valid Registration: You are now registered. [ok]", shown);
-                var user = session.Store.Users.Single(u => u.UserId == "cal@example.com");
+                var user = session.Store.Users.Single(u => u.UserId == "cal@runners.club");
                 Assert.Equal("Cal", user.Handle);
 
                 Assert.IsType<LoginPage>(Phone.Page);
-                AppSession.Type("Email", "cal@example.com");
+                AppSession.Type("Email", "cal@runners.club");
                 AppSession.Type("Password", "Runner#42");
                 AppSession.Tap("Login");
                 Assert.IsType<HomePage>(Phone.Page);
@@ -92,6 +92,10 @@ namespace Zallanix.Tests
                 session.Register("ann@example.com", "Ann");
                 Phone.Start();
                 AppSession.Tap("Forgot Password?");
+                Assert.IsType<ResetPasswordPage>(Phone.Page);
+
+                AppSession.Type("Email", "nobody@example.com");
+                Assert.Contains("[phone] alert: Error: No account has that e-mail. [ok]", AppSession.Tap("Reset Password"));
                 Assert.IsType<ResetPasswordPage>(Phone.Page);
 
                 AppSession.Type("Email", "ann@example.com");

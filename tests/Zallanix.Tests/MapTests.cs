@@ -62,6 +62,11 @@ namespace Zallanix.Tests
                 AppSession.Do($"pin {Phone.Find("River loop", "pin")}");
                 var detail = Assert.IsType<PostDetailPage>(Phone.Page);
                 Assert.Equal(photo.Id, ((PostDetailViewModel)detail.BindingContext).Id);
+
+                // Back on the map, the post still has its one pin.
+                AppSession.Do("back");
+                Assert.IsType<MapPage>(Phone.Page);
+                Assert.Equal(new[] { "River loop" }, Pins());
             }
         }
 

@@ -18,13 +18,16 @@ namespace Zallanix.Tests
             {
                 var ann = session.Register("ann@example.com", "Ann");
                 var bob = session.Register("bob@example.com", "Bob");
-                var own = new[] { session.AddPhoto(ann).Id, session.AddPhoto(ann).Id };
+                var own = Enumerable.Range(0, 4).Select(i => session.AddPhoto(ann).Id).ToArray();
                 session.AddPhoto(bob);
                 OpenProfile(session);
 
                 Assert.Equal("Ann", Phone.Screen().Single(i => i.Placeholder == "Handle").Text);
-                Assert.Equal("2 rows", ListText());
+                Assert.Equal("4 rows", ListText());
                 Assert.Equal(own, Shown(((ProfileViewModel)Phone.Page.BindingContext).PhotoImages));
+                Phone.RunUntilIdle();
+                // Rows of three, 150 high: four photos need two.
+                Assert.Equal(300, ((ProfileViewModel)Phone.Page.BindingContext).PhotoCollectionHeight);
 
                 AppSession.Type("Handle", "Annie");
                 AppSession.Do("set ZALLANIX_PHOTO " + AppSession.RunPhoto);
@@ -54,7 +57,7 @@ namespace Zallanix.Tests
                 const string notSaved = "[phone] alert: Profile: Profile was not saved!!! [ok]";
                 Assert.Contains(notSaved, AppSession.WhileServerFails(() => AppSession.Tap("Save")));
 
-                AppSession.Tap("Update Profile");
+                Assert.DoesNotContain("[phone] exception", AppSession.WhileServerFails(() => AppSession.Tap("Update Profile")));
                 Assert.Contains(notSaved, AppSession.WhileServerFails(() => AppSession.Tap("Save"), true));
                 Assert.Contains(notSaved, AppSession.WhileServerFails(() => AppSession.Tap("Save")));
                 Assert.False(((UpdateProfileViewModel)Phone.Page.BindingContext).IsBusy);
@@ -164,6 +167,7 @@ namespace Zallanix.Tests
                 Assert.Contains(screen, i => i.Text == "Bob Runner");
                 Assert.Equal(session.Store.Setting.PageSize + " rows", screen.First(i => i.Kind == "list").Text);
                 Phone.RunUntilIdle();
+                Assert.Equal((bobs.Length + 2) / 3 * 150, ((ProfileDetailViewModel)Phone.Page.BindingContext).PhotoCollectionHeight);
                 Assert.Equal(bobs.Length + " rows", ListText());
                 Assert.Equal(bobs, Shown(((ProfileDetailViewModel)Phone.Page.BindingContext).PhotoImages));
 

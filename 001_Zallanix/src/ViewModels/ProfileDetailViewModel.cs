@@ -260,7 +260,7 @@ namespace Zallanix.ViewModels
                         _startId = photoModelLast.Id;
                     }
 
-                    int itemCount = results.Count / 3;
+                    int itemCount = (PhotoImages.Count + 2) / 3;
                     PhotoCollectionHeight = itemCount == 0 ? 150 : itemCount * 150;
                 }
             }

@@ -142,7 +142,7 @@ namespace Zallanix.ViewModels
             }
             else
             {
-                Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
                 if (!regex.IsMatch(UserId))
                 {
                     validationErrorMessage = "Email must be a valid email address."; isEntryValid = false;

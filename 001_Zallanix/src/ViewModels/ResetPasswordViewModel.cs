@@ -75,14 +75,20 @@ namespace Zallanix.ViewModels
 
                             var response = await client.PostAsync(App.BaseApiUrl + "SendResetEmail", stringContent);
                             var responseString = await response.Content.ReadAsStringAsync();
-                            // The reply is parsed but its content and the HTTP status are not checked;
-                            // the success alert below is shown whenever the post completes and its
-                            // reply parses.
+                            // Only a StatusCode of 200 in the reply counts as sent; anything else shows
+                            // the server's message and stays on the page.
                             var resultModel = JsonConvert.DeserializeObject<LoginModel>(responseString);
 
-                            await App.Current.MainPage.DisplayAlert("Email Sent", "An email has been sent. Go to the link in the email to reset your password.", "ok");
-                            // ".." goes back one level in the Shell navigation stack.
-                            await Shell.Current.GoToAsync("..");
+                            if (resultModel?.StatusCode == 200)
+                            {
+                                await App.Current.MainPage.DisplayAlert("Email Sent", "An email has been sent. Go to the link in the email to reset your password.", "ok");
+                                // ".." goes back one level in the Shell navigation stack.
+                                await Shell.Current.GoToAsync("..");
+                            }
+                            else
+                            {
+                                await App.Current.MainPage.DisplayAlert("Error", resultModel?.StatusMessage ?? response.ReasonPhrase, "ok");
+                            }
                         }
                     }
                     catch (Exception ex)

@@ -240,7 +240,7 @@ namespace Zallanix.ViewModels
             GetProfilePhoto(App.UserIdentifier);
         }
 
-        private void GetProfilePhoto(int Id)
+        private async void GetProfilePhoto(int Id)
         {
             var current = Connectivity.NetworkAccess;
             if ((current != NetworkAccess.Internet && current != NetworkAccess.Local) || App.SimulateDisconnected)
@@ -248,11 +248,22 @@ namespace Zallanix.ViewModels
 
             using (HttpClient client = Helpers.HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
             {
-                var response = client.GetAsync(App.BaseApiUrl + "GetProfilePhoto?userId=" + Id).Result;
-                var resultContent = response.Content.ReadAsStringAsync().Result;
-                PhotoModel photoModel = JsonConvert.DeserializeObject<PhotoModel>(resultContent);
+                PhotoModel photoModel = null;
+                try
+                {
+                    var response = await client.GetAsync(App.BaseApiUrl + "GetProfilePhoto?userId=" + Id);
+                    var resultContent = await response.Content.ReadAsStringAsync();
+                    photoModel = JsonConvert.DeserializeObject<PhotoModel>(resultContent);
+                }
+                catch (Exception)
+                {
+                    // An unreachable server leaves photoModel null, so the default image shows.
+                }
+                // A photo picked while the stored one was loading is kept.
+                if (_PhotoUpdated)
+                    return;
 
-                if (photoModel.StatusCode == 200)
+                if (photoModel?.StatusCode == 200)
                 {
                     ProfilePhotoBytes = photoModel.Photo;
 

@@ -44,6 +44,10 @@ namespace Zallanix.Views
         protected async override void OnAppearing()
         {
             base.OnAppearing();
+            // The pin is placed once; a return to the page keeps it rather than adding another at
+            // a new scattered spot.
+            if (PhotoMap.Pins.Count > 0)
+                return;
 
             var thumbnailPhoto = new MapViewModel();
             // An unparsable or missing id leaves mapId at 0, and that 0 is still passed on to the
