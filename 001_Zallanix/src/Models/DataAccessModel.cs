@@ -295,7 +295,7 @@ namespace Zallanix.Models
 			}
 			catch (Exception ex)
 			{
-				acknowledgePhotoModel.StatusCode = 500;
+				acknowledgePhotoModel.StatusCode = StaticValues.Failure;
 				acknowledgePhotoModel.StatusMessage = ex.Message;
 			}
 			return acknowledgePhotoModel;
@@ -323,7 +323,7 @@ namespace Zallanix.Models
 			}
 			catch (Exception ex)
 			{
-				userFriendModel.StatusCode = 500;
+				userFriendModel.StatusCode = StaticValues.Failure;
 				userFriendModel.StatusMessage = ex.Message;
 			}
 			return userFriendModel;
@@ -335,7 +335,7 @@ namespace Zallanix.Models
 			{
 				Id = photoId,
 				UserId = userId,
-				StatusCode = -1
+				StatusCode = StaticValues.Unknown
 			};
 			try
 			{
@@ -357,7 +357,7 @@ namespace Zallanix.Models
 			}
 			catch (Exception ex)
 			{
-				photoModel.StatusCode = 500;
+				photoModel.StatusCode = StaticValues.Failure;
 				photoModel.StatusMessage = ex.Message;
 			}
 			return photoModel;
@@ -378,7 +378,7 @@ namespace Zallanix.Models
 
 		public static async Task<RedemptionModel> AddRedemption(string redemptionTypeCode)
 		{
-			RedemptionModel redemptionModel = new RedemptionModel { StatusCode = -1 };
+			RedemptionModel redemptionModel = new RedemptionModel { StatusCode = StaticValues.Unknown };
 			RedemptionTypeModel redemptionTypeModel = App.RedemptionTypes.Where(x => x.TypeCode == redemptionTypeCode).FirstOrDefault();
 			if (redemptionTypeModel != null)
 			{
@@ -412,7 +412,7 @@ namespace Zallanix.Models
 				}
 				catch (Exception ex)
 				{
-					redemptionModel.StatusCode = 500;
+					redemptionModel.StatusCode = StaticValues.Failure;
 					redemptionModel.StatusMessage = ex.Message;
 				}
 			}
@@ -476,7 +476,7 @@ namespace Zallanix.Models
 			}
 			catch (Exception ex)
 			{
-				rewardModel.StatusCode = 500;
+				rewardModel.StatusCode = StaticValues.Failure;
 				rewardModel.StatusMessage = ex.Message;
 			}
 			return rewardModel;

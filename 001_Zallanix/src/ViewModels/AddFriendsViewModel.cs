@@ -140,7 +140,7 @@ namespace Zallanix.ViewModels
         /// </summary>
         public async Task OnUserInviteClicked(object obj)
         {
-            UserInviteModel model = new UserInviteModel() { StatusCode = -1 };
+            UserInviteModel model = new UserInviteModel() { StatusCode = StaticValues.Unknown };
             if (obj != null)
             {
                 AddFriendsViewModel viewModel = (AddFriendsViewModel)obj;
@@ -156,7 +156,7 @@ namespace Zallanix.ViewModels
                     };
                     model = await DataAccessModel.AddUserInviteAsync(model);
                     // Assumes the service always returns a model; a null result would throw here.
-                    if (model.StatusCode == 200)
+                    if (model.StatusCode == StaticValues.Success)
                     {
                         viewModel.IsInvited = true;
                         viewModel.AddBuddyImage = "addbuddyon.png";
@@ -170,7 +170,7 @@ namespace Zallanix.ViewModels
                         InviterUserId = App.UserIdentifier
                     };
                     model = await DataAccessModel.DeleteUserInviteAsync(model);
-                    if (model.StatusCode == 200)
+                    if (model.StatusCode == StaticValues.Success)
                     {
                         viewModel.IsInvited = false;
                         viewModel.AddBuddyImage = "addbuddy.png";

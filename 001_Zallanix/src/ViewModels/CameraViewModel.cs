@@ -726,18 +726,18 @@ namespace Zallanix.ViewModels
                             photoModel = JsonConvert.DeserializeObject<PhotoModel>(result);
 
                             IsBusy = false;
-                            _photoPicked = photoModel.StatusCode != 200;
+                            _photoPicked = photoModel.StatusCode != StaticValues.Success;
 
-                            App.UpdateMap = photoModel.StatusCode == 200;
+                            App.UpdateMap = photoModel.StatusCode == StaticValues.Success;
 
-                            if (photoModel.StatusCode == 200)
+                            if (photoModel.StatusCode == StaticValues.Success)
                             {
                                 App.UserModel.TotalPoints = App.UserModel.TotalPoints.GetValueOrDefault() + photoModel.Points;
                                 await Application.Current.MainPage.DisplayAlert("Photo Posted", "Your photo has been posted.", "ok");
 
                                 await Shell.Current.GoToAsync("..");
 
-                                if (photoModel.StatusCode == 200 && ShareToFacebook)
+                                if (photoModel.StatusCode == StaticValues.Success && ShareToFacebook)
                                     await PostFacebookPhoto();
                             }
                             else
@@ -776,7 +776,7 @@ namespace Zallanix.ViewModels
             {
                 case FacebookActionStatus.Completed:
                     App.FacebookToken = CrossFacebookClient.Current.ActiveToken;
-                    StatusCode = 200;
+                    StatusCode = StaticValues.Success;
                     break;
                 case FacebookActionStatus.Unauthorized:
                     await Application.Current.MainPage.DisplayAlert("Unauthorized", loginResponse.Message, "Ok");

@@ -128,7 +128,7 @@ namespace Zallanix.ViewModels
                         var returned = Newtonsoft.Json.JsonConvert.DeserializeObject<InviteModel>(returnString);
                         // Success is read from StatusCode in the returned body, not from the HTTP
                         // status.
-                        if (returned?.StatusCode == 200)
+                        if (returned?.StatusCode == StaticValues.Success)
                         {
                             await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Invite", "Invite has been sent!", "ok");
                             // Goes back to the previous page only after a successful send.

@@ -99,7 +99,7 @@ namespace Zallanix.ViewModels
             IsBusy = false;
             // Only a StatusCode of 200 taken from the response body counts as success. The HTTP
             // status of the response itself is never checked.
-            if (userModel != null && userModel.StatusCode == 200)
+            if (userModel != null && userModel.StatusCode == StaticValues.Success)
             {
                 App.IsUserRegistered = true;
                 App.RefreshMap = true;
@@ -134,7 +134,7 @@ namespace Zallanix.ViewModels
             LoginModel userModel = new LoginModel()
             {
                 IsLoggedIn = false,
-                StatusCode = -1
+                StatusCode = StaticValues.Unknown
             };
 
             NetworkAccess accessType = Connectivity.NetworkAccess;
@@ -163,7 +163,7 @@ namespace Zallanix.ViewModels
                     }
                     catch (Exception ex)
                     {
-                        userModel = new LoginModel { StatusCode = -1, StatusMessage = ex.Message };
+                        userModel = new LoginModel { StatusCode = StaticValues.Unknown, StatusMessage = ex.Message };
                     }
                 }
             }

@@ -149,7 +149,7 @@ namespace Zallanix.ViewModels
             {
                 case FacebookActionStatus.Completed:
                     App.FacebookToken = CrossFacebookClient.Current.ActiveToken;
-                    base.StatusCode = 200;
+                    base.StatusCode = StaticValues.Success;
                     break;
                 case FacebookActionStatus.Unauthorized:
                     await Application.Current.MainPage.DisplayAlert("Unauthorized", response.Message, "Ok");
@@ -207,7 +207,7 @@ namespace Zallanix.ViewModels
         {
             PhotoModel photoModel = await DataAccessModel.GetFullSizePhotoAsync(id, userId);
 
-            if (photoModel.StatusCode == 200)
+            if (photoModel.StatusCode == StaticValues.Success)
             {
                 this.Id = photoModel.Id;
                 this.PhotoBytes = photoModel.Photo;
@@ -230,7 +230,7 @@ namespace Zallanix.ViewModels
                     // App.UserIdentifier.
                     BaseModel baseModel = await DataAccessModel.DeletePhotoAsync(((PicsViewModel)obj).Id, App.UserIdentifier);
 
-                    if (baseModel.StatusCode == 200)
+                    if (baseModel.StatusCode == StaticValues.Success)
                     {
                         // RefreshMap tells the map to reload, so the deleted pin disappears. ".."
                         // then pops back to the previous page.

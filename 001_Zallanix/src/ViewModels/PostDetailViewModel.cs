@@ -500,7 +500,7 @@ namespace Zallanix.ViewModels
         {
             UserInviteModel userInviteModel = new UserInviteModel()
             {
-                StatusCode = -1
+                StatusCode = StaticValues.Unknown
             };
 
             // The status object is local, so the "No network connection" values set here are not
@@ -523,7 +523,7 @@ namespace Zallanix.ViewModels
                     };
 
                     userInviteModel = await DataAccessModel.AddUserInviteAsync(userInviteModel);
-                    if (userInviteModel.StatusCode == 200)
+                    if (userInviteModel.StatusCode == StaticValues.Success)
                     {
                         postDetailViewModel.IsInvited = true;
                         App.FriendedPhotoId = postDetailViewModel.Id;
@@ -540,7 +540,7 @@ namespace Zallanix.ViewModels
                     };
 
                     userInviteModel = await DataAccessModel.DeleteUserInviteAsync(userInviteModel);
-                    if (userInviteModel.StatusCode == 200)
+                    if (userInviteModel.StatusCode == StaticValues.Success)
                     {
                         postDetailViewModel.IsInvited = false;
                         postDetailViewModel.AddBuddyImage = "addbuddy.png";
@@ -562,7 +562,7 @@ namespace Zallanix.ViewModels
         {
             AcknowledgePhotoModel acknowledgePhotoModel = new AcknowledgePhotoModel()
             {
-                StatusCode = -1
+                StatusCode = StaticValues.Unknown
             };
 
             if (obj != null)
@@ -582,7 +582,7 @@ namespace Zallanix.ViewModels
 
                     acknowledgePhotoModel = await DataAccessModel.AddUserAcknowledgeAsync(acknowledgePhotoModel);
 
-                    if (acknowledgePhotoModel.StatusCode == 200)
+                    if (acknowledgePhotoModel.StatusCode == StaticValues.Success)
                     {
                         postDetailViewModel.IsAcknowledged = true;
                         App.AcknowledgedPhotoId = postDetailViewModel.Id;
@@ -596,12 +596,12 @@ namespace Zallanix.ViewModels
                     {
                         UserId = App.UserIdentifier,
                         UserPhotoId = postDetailViewModel.Id,
-                        StatusCode = -1
+                        StatusCode = StaticValues.Unknown
                     };
 
                     acknowledgePhotoModel = await DataAccessModel.DeleteUserAcknowledgeAsync(acknowledgePhotoModel);
 
-                    if (acknowledgePhotoModel.StatusCode == 200)
+                    if (acknowledgePhotoModel.StatusCode == StaticValues.Success)
                     {
                         postDetailViewModel.IsAcknowledged = false;
                         postDetailViewModel.AcknowledgeCount--;

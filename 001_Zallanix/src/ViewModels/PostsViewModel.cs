@@ -660,7 +660,7 @@ namespace Zallanix.ViewModels
 
         private async Task OnAcknowledgePhotoClicked(object obj)
         {
-            var response = new AcknowledgePhotoModel() { StatusCode = -1 };
+            var response = new AcknowledgePhotoModel() { StatusCode = StaticValues.Unknown };
             if (obj != null)
             {
                 var postVM = (PostsViewModel)obj;
@@ -673,7 +673,7 @@ namespace Zallanix.ViewModels
                         TypeId = 1,
                         CreateDate = DateTime.Now,
                         CreateUser = App.UserId
-                    })).StatusCode == 200)
+                    })).StatusCode == StaticValues.Success)
                     {
                         postVM.isAcknowledged = true;
                         postVM.AcknowledgeCount += 1;
@@ -686,8 +686,8 @@ namespace Zallanix.ViewModels
                     {
                         UserId = App.UserIdentifier,
                         UserPhotoId = postVM.UserPhotoId,
-                        StatusCode = -1
-                    })).StatusCode == 200)
+                        StatusCode = StaticValues.Unknown
+                    })).StatusCode == StaticValues.Success)
                     {
                         postVM.isAcknowledged = false;
                         postVM.AcknowledgeCount -= 1;

@@ -189,7 +189,7 @@ namespace Zallanix.ViewModels
         {
             var userModel = DataAccessModel.GetUserModel(userId);
 
-            if (userModel.StatusCode == 200)
+            if (userModel.StatusCode == StaticValues.Success)
             {
                 Id = userModel.Id;
                 Handle = userModel.Handle;
@@ -217,7 +217,7 @@ namespace Zallanix.ViewModels
                     var resultsString = await response.Content.ReadAsStringAsync();
                     var photoModel = JsonConvert.DeserializeObject<PhotoModel>(resultsString);
 
-                    if (photoModel.StatusCode == 200)
+                    if (photoModel.StatusCode == StaticValues.Success)
                     {
                         if (photoModel.Photo == null || photoModel.Photo.Length == 0)
                         {

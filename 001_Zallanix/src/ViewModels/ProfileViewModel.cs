@@ -256,13 +256,13 @@ namespace Zallanix.ViewModels
                         var response = await client.PostAsync(App.BaseApiUrl + "UpdateUserProfile", content);
                         userModel = JsonConvert.DeserializeObject<UserModel>(await response.Content.ReadAsStringAsync());
 
-                        if (userModel?.StatusCode == 200)
+                        if (userModel?.StatusCode == StaticValues.Success)
                         {
                             // Without a newly picked photo the cached one is kept.
                             userModel.Photo = ProfilePhotoBytes ?? App.UserModel.Photo;
                             App.UserModel = userModel;
                             await SavePhoto();
-                            await Application.Current.MainPage.DisplayAlert("Profile", ProfilePhotoBytes == null || StatusCode == 200 ? "Profile saved!" : "Profile photo was not saved!!!", "ok");
+                            await Application.Current.MainPage.DisplayAlert("Profile", ProfilePhotoBytes == null || StatusCode == StaticValues.Success ? "Profile saved!" : "Profile photo was not saved!!!", "ok");
                         }
                         else
                         {
@@ -321,7 +321,7 @@ namespace Zallanix.ViewModels
             if (userModel == null || userModel.Id == 0)
             {
                 userModel = DataAccessModel.GetUserModel(App.UserIdentifier);
-                if (userModel.StatusCode == 200)
+                if (userModel.StatusCode == StaticValues.Success)
                 {
                     App.UserModel = userModel;
                 }
@@ -351,7 +351,7 @@ namespace Zallanix.ViewModels
                     var resultsString = await response.Content.ReadAsStringAsync();
                     var photoModel = JsonConvert.DeserializeObject<PhotoModel>(resultsString);
 
-                    if (photoModel.StatusCode == 200)
+                    if (photoModel.StatusCode == StaticValues.Success)
                     {
                         if (photoModel.Photo == null || photoModel.Photo.Length == 0)
                         {

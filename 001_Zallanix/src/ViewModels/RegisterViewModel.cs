@@ -178,7 +178,7 @@ namespace Zallanix.ViewModels
                 }
                 IsBusy = false;
 
-                if (registerModel != null && registerModel.StatusCode == 200)
+                if (registerModel != null && registerModel.StatusCode == StaticValues.Success)
                 {
                     Preferences.Set("useridentifier", registerModel.Id);
                     Preferences.Set("userid", registerModel.UserId);

@@ -79,7 +79,7 @@ namespace Zallanix.ViewModels
                             // the server's message and stays on the page.
                             var resultModel = JsonConvert.DeserializeObject<LoginModel>(responseString);
 
-                            if (resultModel?.StatusCode == 200)
+                            if (resultModel?.StatusCode == StaticValues.Success)
                             {
                                 await App.Current.MainPage.DisplayAlert("Email Sent", "An email has been sent. Go to the link in the email to reset your password.", "ok");
                                 // ".." goes back one level in the Shell navigation stack.

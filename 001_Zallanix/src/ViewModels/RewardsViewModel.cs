@@ -379,7 +379,7 @@ namespace Zallanix.ViewModels
         {
 
             var resultModel = await DataAccessModel.AddRedemption(VellaVex.StaticValues.FiveThousand);
-            if (resultModel.StatusCode == 200)
+            if (resultModel.StatusCode == StaticValues.Success)
             {
                 // Adding the coupon first makes RefreshUI disable this level and show its code.
                 UncashedRedemptionModels.Add(resultModel);
@@ -395,7 +395,7 @@ namespace Zallanix.ViewModels
         async Task Redeem10000CommandClicked(object obj)
         {
             var resultModel = await DataAccessModel.AddRedemption(VellaVex.StaticValues.TenThousand);
-            if (resultModel.StatusCode == 200)
+            if (resultModel.StatusCode == StaticValues.Success)
             {
                 UncashedRedemptionModels.Add(resultModel);
 
@@ -408,7 +408,7 @@ namespace Zallanix.ViewModels
         async Task Redeem25000CommandClicked(object obj)
         {
             var resultModel = await DataAccessModel.AddRedemption(VellaVex.StaticValues.TwentyFiveThousand);
-            if (resultModel.StatusCode == 200)
+            if (resultModel.StatusCode == StaticValues.Success)
             {
                 UncashedRedemptionModels.Add(resultModel);
 
@@ -421,7 +421,7 @@ namespace Zallanix.ViewModels
         async Task Redeem50000CommandClicked(object obj)
         {
             var resultModel = await DataAccessModel.AddRedemption(VellaVex.StaticValues.FiftyThousand);
-            if (resultModel.StatusCode == 200)
+            if (resultModel.StatusCode == StaticValues.Success)
             {
                 UncashedRedemptionModels.Add(resultModel);
 
@@ -434,7 +434,7 @@ namespace Zallanix.ViewModels
         async Task Redeem100000CommandClicked(object obj)
         {
             var resultModel = await DataAccessModel.AddRedemption(VellaVex.StaticValues.OneHundredThousand);
-            if (resultModel.StatusCode == 200)
+            if (resultModel.StatusCode == StaticValues.Success)
             {
                 UncashedRedemptionModels.Add(resultModel);
 

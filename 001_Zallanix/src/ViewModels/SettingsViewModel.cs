@@ -171,7 +171,7 @@ namespace Zallanix.ViewModels
                         var responseContent = await response.Content.ReadAsStringAsync();
                         userModel = Newtonsoft.Json.JsonConvert.DeserializeObject<UserModel>(responseContent);
 
-                        if (userModel?.StatusCode == 200)
+                        if (userModel?.StatusCode == StaticValues.Success)
                         {
                             App.UserModel = userModel;
                             await Application.Current.MainPage.DisplayAlert("Profile", "Profile saved!", "ok");

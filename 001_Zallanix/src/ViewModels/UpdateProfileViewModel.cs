@@ -263,7 +263,7 @@ namespace Zallanix.ViewModels
                 if (_PhotoUpdated)
                     return;
 
-                if (photoModel?.StatusCode == 200)
+                if (photoModel?.StatusCode == StaticValues.Success)
                 {
                     ProfilePhotoBytes = photoModel.Photo;
 
@@ -362,7 +362,7 @@ namespace Zallanix.ViewModels
                         var resultContent = await response.Content.ReadAsStringAsync();
                         userModel = JsonConvert.DeserializeObject<UserModel>(resultContent);
 
-                        if (userModel?.StatusCode == 200)
+                        if (userModel?.StatusCode == StaticValues.Success)
                         {
                             // App user statics update
                             App.UserModel = userModel;
@@ -370,7 +370,7 @@ namespace Zallanix.ViewModels
                             if (_PhotoUpdated)
                                 await SavePhoto();
 
-                            await Application.Current.MainPage.DisplayAlert("Profile", !_PhotoUpdated || StatusCode == 200 ? "Profile saved!" : "Profile photo was not saved!!!", "ok");
+                            await Application.Current.MainPage.DisplayAlert("Profile", !_PhotoUpdated || StatusCode == StaticValues.Success ? "Profile saved!" : "Profile photo was not saved!!!", "ok");
                         }
                         else
                             await Application.Current.MainPage.DisplayAlert("Profile", "Profile was not saved!!!", "ok");

@@ -53,7 +53,7 @@ namespace Zallanix.Views
                         // next tap on it deletes.
                         var model = new UserFriendModel() { UserId = App.UserIdentifier, UserFriendId = viewModel.Id, CreateDate = DateTime.Now, CreateUser = App.UserId };
                         var result = await Models.DataAccessModel.AddUserFriendAsync(model);
-                        if(result.StatusCode == 200)
+                        if(result.StatusCode == StaticValues.Success)
                         {
                             viewModel.IsFriend = true;
                             viewModel.UserFriendId = viewModel.Id;
@@ -64,9 +64,9 @@ namespace Zallanix.Views
                     }
                     else if(viewModel.IsFriend)
                     {
-                        var model = new UserFriendModel() { UserId = App.UserIdentifier, UserFriendId = viewModel.Id, StatusCode = -1};
+                        var model = new UserFriendModel() { UserId = App.UserIdentifier, UserFriendId = viewModel.Id, StatusCode = StaticValues.Unknown};
                         var result = await Models.DataAccessModel.DeleteUserFriendAsync(model);
-                        if(result.StatusCode == 200)
+                        if(result.StatusCode == StaticValues.Success)
                         {
                             // Removing from FriendsViewModels drops the row because the ListView's
                             // ItemsSource is bound to that collection.
@@ -89,11 +89,11 @@ namespace Zallanix.Views
                     {
                         // A buddy row is deleted by its UserId and UserFriendId, while the accept
                         // handler deletes by App.UserIdentifier and the row Id.
-                        var model = new UserFriendModel() { UserId = viewModel.UserId, UserFriendId = viewModel.UserFriendId, StatusCode = -1 };
+                        var model = new UserFriendModel() { UserId = viewModel.UserId, UserFriendId = viewModel.UserFriendId, StatusCode = StaticValues.Unknown };
                         var result = await Models.DataAccessModel.DeleteUserFriendAsync(model);
                         // On any status other than 200 the row is left unchanged and no message is
                         // shown.
-                        if (result.StatusCode == 200)
+                        if (result.StatusCode == StaticValues.Success)
                         {
                             _friendsViewModel.FriendsViewModels.Remove(viewModel);
                         }
@@ -107,7 +107,7 @@ namespace Zallanix.Views
                         // deleted instead of a buddy link.
                         var model = new UserInviteModel() { UserId = viewModel.UserId, InviterUserId = viewModel.InviterUserId};
                         var result = await Models.DataAccessModel.DeleteUserInviteAsync(model);
-                        if (result.StatusCode == 200)
+                        if (result.StatusCode == StaticValues.Success)
                         {
                             _friendsViewModel.FriendsViewModels.Remove(viewModel);
                         }

@@ -142,7 +142,7 @@ namespace Zallanix.Views
         async void OnInviteFriendClicked(object sender, EventArgs args)
         {
             // -1 is the status until a request returns or the parameter turns out null.
-            UserInviteModel userInviteModel = new UserInviteModel{ StatusCode = -1 };
+            UserInviteModel userInviteModel = new UserInviteModel{ StatusCode = StaticValues.Unknown };
             ImageButton _image = (ImageButton)sender;
             PostsViewModel postsViewModel = (PostsViewModel)_image.CommandParameter;
 
@@ -156,7 +156,7 @@ namespace Zallanix.Views
 
                     // Local state changes only on a 200 status, so a failed call leaves IsInvited
                     // unchanged and the next tap repeats the same request.
-                    if (userInviteModel.StatusCode == 200)
+                    if (userInviteModel.StatusCode == StaticValues.Success)
                     {  
                         // Every recent post by the same author is marked, but only the tapped
                         // post's icon changes. ToList takes a copy before the loop sets values.
@@ -173,7 +173,7 @@ namespace Zallanix.Views
                     userInviteModel = new UserInviteModel { UserId = postsViewModel.UserId, InviterUserId = App.UserIdentifier };
                     userInviteModel = await DataAccessModel.DeleteUserInviteAsync(userInviteModel);
 
-                    if (userInviteModel.StatusCode == 200)
+                    if (userInviteModel.StatusCode == StaticValues.Success)
                     {
                         foreach (PostsViewModel _post in _postsViewModel.RecentPicsViewModels.Where(p => p.UserId == postsViewModel.UserId).ToList())
                         {
