@@ -1,5 +1,5 @@
-// Replaces ExifLib's JPEG reader for CameraViewModel: the EXIF GPS position and orientation of a
-// photo, read with MetadataExtractor. A photo without GPS leaves GpsLatitude and GpsLongitude
+// Replaces ExifLib's JPEG reader for CameraViewModel: the EXIF GPS position of a photo, read
+// with MetadataExtractor. A photo without GPS leaves GpsLatitude and GpsLongitude
 // null, and a stream that is no image throws; the caller catches both.
 using System.IO;
 using System.Linq;
@@ -30,9 +30,6 @@ namespace ExifLib
         public double[] GpsLatitude { get; internal set; }
 
         public double[] GpsLongitude { get; internal set; }
-
-        // The EXIF orientation code (1 upright to 8), 0 when the photo has none.
-        public int Orientation { get; internal set; }
     }
 
     public static class ExifReader
@@ -41,10 +38,6 @@ namespace ExifLib
         {
             var directories = ImageMetadataReader.ReadMetadata(stream);
             var info = new JpegInfo();
-
-            var ifd0 = directories.OfType<ExifIfd0Directory>().FirstOrDefault();
-            if (ifd0 != null && ifd0.TryGetInt32(ExifDirectoryBase.TagOrientation, out int orientation))
-                info.Orientation = orientation;
 
             var gps = directories.OfType<GpsDirectory>().FirstOrDefault();
             if (gps != null)

@@ -1,6 +1,6 @@
-// Stands in for Xamarin.Essentials' FileSystem, AppInfo, DeviceDisplay and DeviceInfo: the
-// phone's folders (under ZALLANIX_DEVICE_DIR, default ~/.zallanix), the app's version and the
-// screen and model of the stand-in phone.
+// Stands in for Xamarin.Essentials' FileSystem, AppInfo and DeviceDisplay: the phone's folders
+// (under ZALLANIX_DEVICE_DIR, default ~/.zallanix), the app's version and the screen of the
+// stand-in phone.
 using System;
 using System.IO;
 using System.Reflection;
@@ -49,10 +49,5 @@ namespace Xamarin.Essentials
     public static class DeviceDisplay
     {
         public static DisplayInfo MainDisplayInfo => new DisplayInfo(1080, 1920);
-    }
-
-    public static class DeviceInfo
-    {
-        public static string Model => "Android SDK built for x86";
     }
 }

@@ -11,7 +11,6 @@ namespace Zallanix.Helpers
 		public static Boolean IsSmallDevice()
 		{
 			DisplayInfo displayInfo = DeviceDisplay.MainDisplayInfo;
-			var deviceModel = DeviceInfo.Model;
 			var currentWidth = displayInfo.Width;
 			var currentHeight = displayInfo.Height;
 

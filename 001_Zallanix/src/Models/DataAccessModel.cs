@@ -48,7 +48,6 @@ namespace Zallanix.Models
 					{
 						using (HttpClient client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
 						{
-							_ = client.GetAsync(string.Format("{0}GetUser?userId={1}", App.BaseApiUrl, userId.ToString())).Result;
 							userModel = JsonConvert.DeserializeObject<UserModel>(client.GetStringAsync(string.Format("{0}GetUser?userId={1}", App.BaseApiUrl, userId.ToString())).Result);
 						}
 					}
@@ -72,7 +71,6 @@ namespace Zallanix.Models
 					{
 						using (HttpClient client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
 						{
-							_ = client.GetAsync(App.BaseApiUrl + "GetSettings").Result;
 							settingModel = JsonConvert.DeserializeObject<SettingModel>(client.GetStringAsync(App.BaseApiUrl + "GetSettings").Result);
 						}
 					}

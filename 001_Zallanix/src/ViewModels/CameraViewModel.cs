@@ -578,8 +578,6 @@ namespace Zallanix.ViewModels
                                 var exif = ExifLib.ExifReader.ReadJpeg(filestream);
                                 if (exif != null)
                                 {
-                                    var exifOrientation = exif.Orientation;
-
                                     int latRef;
                                     if (exif.GpsLatitudeRef == ExifLib.ExifGpsLatitudeRef.South)
                                         latRef = -1;

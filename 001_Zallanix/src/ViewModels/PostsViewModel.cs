@@ -660,7 +660,6 @@ namespace Zallanix.ViewModels
 
         private async Task OnAcknowledgePhotoClicked(object obj)
         {
-            var response = new AcknowledgePhotoModel() { StatusCode = StaticValues.Unknown };
             if (obj != null)
             {
                 var postVM = (PostsViewModel)obj;

@@ -175,7 +175,7 @@ namespace Zallanix.ViewModels
                     return;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return;
             }

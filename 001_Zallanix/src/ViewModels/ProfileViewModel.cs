@@ -195,7 +195,7 @@ namespace Zallanix.ViewModels
                     return;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return;
             }

@@ -313,7 +313,7 @@ namespace Zallanix.ViewModels
                 {
                     await Browser.OpenAsync(advertisementModel.AdUrl, BrowserLaunchMode.SystemPreferred);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     await App.Current.MainPage.DisplayAlert("Browser", "An error occurred opening browser.", "ok");
                 }

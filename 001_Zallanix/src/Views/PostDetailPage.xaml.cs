@@ -37,12 +37,12 @@ namespace Zallanix.Views
             {
                 var viewModel = new PostDetailViewModel();
 
-                // A missing or non-numeric mapId leaves idd at 0, so GetPhoto is still called with
-                // 0.
-                var mapId = int.TryParse(MapId, out var idd);
+                // A missing or non-numeric mapId leaves photoId at 0, so GetPhoto is still called
+                // with 0.
+                int.TryParse(MapId, out var photoId);
 
                
-                await viewModel.GetPhoto(idd);
+                await viewModel.GetPhoto(photoId);
 
                 // The binding context is set only after the photo loads, so the page never binds
                 // to a half-filled view model.
