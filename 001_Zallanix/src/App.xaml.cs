@@ -100,17 +100,17 @@ namespace Zallanix
                 {
                     // This check uses a local variable; the static UserModel is assigned further
                     // down.
-                    UserModel UserModel = DataAccessModel.GetUserModel(UserIdentifier);
+                    UserModel userModel = DataAccessModel.GetUserModel(UserIdentifier);
 
                     // A saved user who is inactive ends the process at once.
-                    if (UserModel != null && !UserModel.Active)
+                    if (userModel != null && !userModel.Active)
                     {
                         Environment.Exit(0);
                     }
 
                     // A saved identifier with no matching user, or one with Id 0, is reset so the
                     // login page is shown.
-                    if ((UserModel == null) || (UserModel.Id == 0))
+                    if ((userModel == null) || (userModel.Id == 0))
                     {
                         UserIdentifier = 0;
                     }
@@ -143,16 +143,16 @@ namespace Zallanix
                 AdvertisementModels = await DataAccessModel.GetAdvertisementModelsAsync();
             }
 
-            catch (Exception Exception)
+            catch (Exception ex)
             {
                 LogMessageHelper.LogMessage(App.UserId, App.UserIdentifier,
-                  String.Format("SetApplicationSettings: Exception: {0}", Exception.Message),
+                  String.Format("SetApplicationSettings: Exception: {0}", ex.Message),
                     SettingModel?.IsLogging == true, UserModel?.IsLogging == true);
 
                 // Thrown before the first await, this runs inside the constructor before MainPage
                 // is set; yielding lets the constructor finish so the alert has a page.
                 await Task.Yield();
-                await Application.Current.MainPage.DisplayAlert("Error", "Initialization error: " + Exception.Message, "ok");
+                await Application.Current.MainPage.DisplayAlert("Error", "Initialization error: " + ex.Message, "ok");
             }
         }
 

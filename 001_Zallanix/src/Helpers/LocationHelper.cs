@@ -9,9 +9,9 @@ namespace Zallanix.Helpers {
 
             // Reload the profile when missing or unsaved; it is replaced only on a 200 status.
             if (App.UserModel == null || App.UserModel.Id == 0) {
-                var tempResult = Models.DataAccessModel.GetUserModel(App.UserIdentifier);
-                if (tempResult.StatusCode == VellaVex.StaticValues.Success) {
-                    App.UserModel = tempResult;
+                var userModel = Models.DataAccessModel.GetUserModel(App.UserIdentifier);
+                if (userModel.StatusCode == VellaVex.StaticValues.Success) {
+                    App.UserModel = userModel;
                 }
             }
 

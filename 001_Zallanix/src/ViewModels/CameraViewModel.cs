@@ -641,8 +641,8 @@ namespace Zallanix.ViewModels
                 return;
             _photoSaving = true;
 
-            var profile = Connectivity.NetworkAccess;
-            if ((profile == NetworkAccess.Internet || profile == NetworkAccess.Local) & !App.SimulateDisconnected)
+            var networkAccess = Connectivity.NetworkAccess;
+            if ((networkAccess == NetworkAccess.Internet || networkAccess == NetworkAccess.Local) & !App.SimulateDisconnected)
             {
                 if (PhotoBytes != null)
                 {

@@ -176,7 +176,7 @@ namespace Zallanix.ViewModels
 
         public FriendsViewModel()
         {
-            // Rows built in GetFriendsPhotos also run this constructor, so each row gets its own
+            // Rows built in GetFriendUsers also run this constructor, so each row gets its own
             // empty list and commands.
             FriendsViewModels = new ObservableCollection<FriendsViewModel>();
 
@@ -202,7 +202,7 @@ namespace Zallanix.ViewModels
         /// Replaces the list through the setter, so bindings are notified before the rows are
         /// added.
         /// </summary>
-        public async Task GetFriendsPhotos(int UserId)
+        public async Task GetFriendUsers(int UserId)
         {
             FriendsViewModels = new ObservableCollection<FriendsViewModel>();
             var net = Connectivity.NetworkAccess;

@@ -83,13 +83,13 @@ namespace Zallanix.ViewModels
         private async void OnLoginClicked(object obj)
         {
             IsBusy = true;
-            LoginModel userModel = await Login();
+            LoginModel loginModel = await Login();
 
             // Login returns whatever the response body deserializes to, which can be null. The
             // placeholder keeps the alert below from dereferencing null.
-            if (userModel == null)
+            if (loginModel == null)
             {
-                userModel = new LoginModel()
+                loginModel = new LoginModel()
                 {
                     StatusMessage = "Unknown failure"
                 };
@@ -99,17 +99,17 @@ namespace Zallanix.ViewModels
             IsBusy = false;
             // Only a StatusCode of 200 taken from the response body counts as success. The HTTP
             // status of the response itself is never checked.
-            if (userModel != null && userModel.StatusCode == StaticValues.Success)
+            if (loginModel != null && loginModel.StatusCode == StaticValues.Success)
             {
                 App.IsUserRegistered = true;
                 App.RefreshMap = true;
-                App.UserIdentifier = userModel.Id;
-                App.UserId = userModel.UserId;
+                App.UserIdentifier = loginModel.Id;
+                App.UserId = loginModel.UserId;
                 App.UserModel = DataAccessModel.GetUserModel(App.UserIdentifier);
                 // These preference keys have to match wherever the stored identity is read back,
                 // or the saved login will not be found.
-                Preferences.Set("useridentifier", userModel.Id);
-                Preferences.Set("userid", userModel.UserId);
+                Preferences.Set("useridentifier", loginModel.Id);
+                Preferences.Set("userid", loginModel.UserId);
 
                 // The new AppShell has to become MainPage before GoToAsync, so that Shell.Current
                 // is that shell when the absolute route is resolved.
@@ -118,7 +118,7 @@ namespace Zallanix.ViewModels
             }
             else
             {
-                await Application.Current.MainPage.DisplayAlert("Invalid Login", $"Login failed. {userModel.StatusMessage}", "ok");
+                await Application.Current.MainPage.DisplayAlert("Invalid Login", $"Login failed. {loginModel.StatusMessage}", "ok");
             }
         }
 
@@ -131,7 +131,7 @@ namespace Zallanix.ViewModels
         /// </summary>
         private async Task<LoginModel> Login()
         {
-            LoginModel userModel = new LoginModel()
+            LoginModel loginModel = new LoginModel()
             {
                 IsLoggedIn = false,
                 StatusCode = StaticValues.Unknown
@@ -147,32 +147,32 @@ namespace Zallanix.ViewModels
                 // travel only in the JSON body.
                 using (HttpClient client = HttpClientHelper.GetClient(App.AdminUserId, App.AdminPassword))
                 {
-                    userModel = new LoginModel()
+                    loginModel = new LoginModel()
                     {
                         UserId = this.UserId,
                         Password = this.Password
                     };
 
-                    StringContent content = new StringContent(JsonConvert.SerializeObject(userModel), Encoding.UTF8, "application/json");
+                    StringContent content = new StringContent(JsonConvert.SerializeObject(loginModel), Encoding.UTF8, "application/json");
                     try
                     {
                         var result = await client.PostAsync(App.BaseApiUrl + "login", content);
 
                         string message = await result.Content.ReadAsStringAsync();
-                        userModel = JsonConvert.DeserializeObject<LoginModel>(message);
+                        loginModel = JsonConvert.DeserializeObject<LoginModel>(message);
                     }
                     catch (Exception ex)
                     {
-                        userModel = new LoginModel { StatusCode = StaticValues.Unknown, StatusMessage = ex.Message };
+                        loginModel = new LoginModel { StatusCode = StaticValues.Unknown, StatusMessage = ex.Message };
                     }
                 }
             }
             else
             {
-                userModel.StatusCode = 100;
-                userModel.StatusMessage = "No network connection";
+                loginModel.StatusCode = 100;
+                loginModel.StatusMessage = "No network connection";
             }
-            return userModel;
+            return loginModel;
         }
 
         private async void OnRegisterClicked(object obj)

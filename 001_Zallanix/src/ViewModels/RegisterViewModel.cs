@@ -150,11 +150,11 @@ namespace Zallanix.ViewModels
             }
             if (isEntryValid == true)
             {
-                Regex regex1 = new Regex(@"[0-9]+");
-                Regex regex2 = new Regex(@"[A-Z]+");
-                Regex regex3 = new Regex(@"[a-z]+");
-                Regex regex4 = new Regex(@"[!@#$%^&*()_+=\[{\]};:<>|./?,-]");
-                if (!regex3.IsMatch(Password) || !regex2.IsMatch(Password) || Password.Length < 8 || !(regex1.IsMatch(Password) || regex4.IsMatch(Password)))
+                Regex digitRegex = new Regex(@"[0-9]+");
+                Regex upperCaseRegex = new Regex(@"[A-Z]+");
+                Regex lowerCaseRegex = new Regex(@"[a-z]+");
+                Regex symbolRegex = new Regex(@"[!@#$%^&*()_+=\[{\]};:<>|./?,-]");
+                if (!lowerCaseRegex.IsMatch(Password) || !upperCaseRegex.IsMatch(Password) || Password.Length < 8 || !(digitRegex.IsMatch(Password) || symbolRegex.IsMatch(Password)))
                 {
                     validationErrorMessage = "Password must be:" + System.Environment.NewLine + "At least 8 characters long" + System.Environment.NewLine + "contain at least one upper-case letter" + System.Environment.NewLine + "contain at least one lower-case letter" + System.Environment.NewLine + "contain at least one symbol.";
                     isEntryValid = false;

@@ -305,13 +305,13 @@ namespace Zallanix.ViewModels
             // from it; a null parameter does nothing.
             if (obj != null)
             {
-                var advertisementModel = (RewardsViewModel)obj;
+                var rewardsViewModel = (RewardsViewModel)obj;
 
                 // Opening the browser can throw, for example on a null or malformed link, so the
                 // failure is shown as an alert.
                 try
                 {
-                    await Browser.OpenAsync(advertisementModel.AdUrl, BrowserLaunchMode.SystemPreferred);
+                    await Browser.OpenAsync(rewardsViewModel.AdUrl, BrowserLaunchMode.SystemPreferred);
                 }
                 catch (Exception)
                 {

@@ -319,12 +319,12 @@ namespace Zallanix.ViewModels
                 {
                     try
                     {
-                        var locals = await Geocoding.GetLocationsAsync(Address + " " + City + " " + State +  " " + Zip);
-                        var local = locals?.FirstOrDefault();
-                        if (local != null)
+                        var locations = await Geocoding.GetLocationsAsync(Address + " " + City + " " + State +  " " + Zip);
+                        var location = locations?.FirstOrDefault();
+                        if (location != null)
                         {
-                            Latitude = Convert.ToDecimal(local.Latitude);
-                            Longitude = Convert.ToDecimal(local.Longitude);
+                            Latitude = Convert.ToDecimal(location.Latitude);
+                            Longitude = Convert.ToDecimal(location.Longitude);
                         }
                     }
                     catch (Exception)

@@ -27,7 +27,7 @@ namespace Zallanix.Views
                 // A fresh view model is built on every appearance, so the list is refetched each
                 // time the page returns to the foreground and earlier row state is discarded.
                 _friendsViewModel = new FriendsViewModel();
-                await _friendsViewModel.GetFriendsPhotos(App.UserIdentifier);
+                await _friendsViewModel.GetFriendUsers(App.UserIdentifier);
                 BindingContext = _friendsViewModel;
             }
             catch(Exception e)

@@ -195,9 +195,9 @@ namespace Zallanix.Views
             var map = (Map)sender;
             if (zoomLevel > App.ZoomLimit)
             {
-                Position homePosition = new Position(Convert.ToDouble(map.CameraPosition.Target.Latitude),
-                                                     Convert.ToDouble(map.CameraPosition.Target.Longitude));
-                await map.AnimateCamera(CameraUpdateFactory.NewPositionZoom(homePosition, App.ZoomLimit));
+                Position targetPosition = new Position(Convert.ToDouble(map.CameraPosition.Target.Latitude),
+                                                       Convert.ToDouble(map.CameraPosition.Target.Longitude));
+                await map.AnimateCamera(CameraUpdateFactory.NewPositionZoom(targetPosition, App.ZoomLimit));
             }
         }
     }

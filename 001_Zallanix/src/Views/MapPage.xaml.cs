@@ -49,17 +49,17 @@ namespace Zallanix.Views
             if (PhotoMap.Pins.Count > 0)
                 return;
 
-            var thumbnailPhoto = new MapViewModel();
+            var mapViewModel = new MapViewModel();
             // An unparsable or missing id leaves mapId at 0, and that 0 is still passed on to the
             // lookup.
             int.TryParse(MapId, out var mapId);
-            await thumbnailPhoto.GetRoundedThumbnailPhoto(mapId);
+            await mapViewModel.GetRoundedThumbnailPhoto(mapId);
 
-            BitmapDescriptor mapIcon = BitmapDescriptorFactory.FromStream(new MemoryStream(thumbnailPhoto.ThumbnailPhoto));
-            var location = new MapLocation(thumbnailPhoto.Id, 
-                                           thumbnailPhoto.Location, 
-                                           thumbnailPhoto.Description, 
-                                           new Position(Convert.ToDouble(thumbnailPhoto.Latitude.GetValueOrDefault()), Convert.ToDouble(thumbnailPhoto.Longitude.GetValueOrDefault())),
+            BitmapDescriptor mapIcon = BitmapDescriptorFactory.FromStream(new MemoryStream(mapViewModel.ThumbnailPhoto));
+            var location = new MapLocation(mapViewModel.Id, 
+                                           mapViewModel.Location, 
+                                           mapViewModel.Description, 
+                                           new Position(Convert.ToDouble(mapViewModel.Latitude.GetValueOrDefault()), Convert.ToDouble(mapViewModel.Longitude.GetValueOrDefault())),
                                            mapIcon);
             // The pin is placed at a scattered position, not the stored one, so the post's exact
             // location is not shown. Note the helper takes longitude before latitude, while the
@@ -83,8 +83,8 @@ namespace Zallanix.Views
             // keeping the current centre.
             if (zoom > App.ZoomLimit)
             {
-                var eePosition = new Position(Convert.ToDouble(map.CameraPosition.Target.Latitude), Convert.ToDouble(map.CameraPosition.Target.Longitude));
-                await map.AnimateCamera(CameraUpdateFactory.NewPositionZoom(eePosition, App.ZoomLimit));
+                var targetPosition = new Position(Convert.ToDouble(map.CameraPosition.Target.Latitude), Convert.ToDouble(map.CameraPosition.Target.Longitude));
+                await map.AnimateCamera(CameraUpdateFactory.NewPositionZoom(targetPosition, App.ZoomLimit));
             }
         }
 

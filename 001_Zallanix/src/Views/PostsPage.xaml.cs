@@ -143,8 +143,8 @@ namespace Zallanix.Views
         {
             // -1 is the status until a request returns or the parameter turns out null.
             UserInviteModel userInviteModel = new UserInviteModel{ StatusCode = StaticValues.Unknown };
-            ImageButton _image = (ImageButton)sender;
-            PostsViewModel postsViewModel = (PostsViewModel)_image.CommandParameter;
+            ImageButton button = (ImageButton)sender;
+            PostsViewModel postsViewModel = (PostsViewModel)button.CommandParameter;
 
             if (postsViewModel != null)
             {
