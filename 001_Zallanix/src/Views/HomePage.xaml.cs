@@ -195,8 +195,8 @@ namespace Zallanix.Views
             var map = (Map)sender;
             if (zoomLevel > App.ZoomLimit)
             {
-                Position targetPosition = new Position(Convert.ToDouble(map.CameraPosition.Target.Latitude),
-                                                       Convert.ToDouble(map.CameraPosition.Target.Longitude));
+                Position targetPosition = new Position(map.CameraPosition.Target.Latitude,
+                                                       map.CameraPosition.Target.Longitude);
                 await map.AnimateCamera(CameraUpdateFactory.NewPositionZoom(targetPosition, App.ZoomLimit));
             }
         }

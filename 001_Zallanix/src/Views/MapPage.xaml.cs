@@ -83,7 +83,7 @@ namespace Zallanix.Views
             // keeping the current centre.
             if (zoom > App.ZoomLimit)
             {
-                var targetPosition = new Position(Convert.ToDouble(map.CameraPosition.Target.Latitude), Convert.ToDouble(map.CameraPosition.Target.Longitude));
+                var targetPosition = new Position(map.CameraPosition.Target.Latitude, map.CameraPosition.Target.Longitude);
                 await map.AnimateCamera(CameraUpdateFactory.NewPositionZoom(targetPosition, App.ZoomLimit));
             }
         }
