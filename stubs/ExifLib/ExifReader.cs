@@ -1,6 +1,6 @@
 // Replaces ExifLib's JPEG reader for CameraViewModel: the EXIF GPS position of a photo, read
-// with MetadataExtractor. A photo without GPS leaves GpsLatitude and GpsLongitude
-// null, and a stream that is no image throws; the caller catches both.
+// with MetadataExtractor. A photo without GPS leaves GpsLatitude and GpsLongitude null, and a
+// stream that is no image throws; the caller catches both.
 using System.IO;
 using System.Linq;
 using MetadataExtractor;
